@@ -1,0 +1,136 @@
+using System;
+
+using System.IO;
+using CommonMediaFormat;
+
+namespace GalnoTra
+{
+    /// <summary>
+    /// Reads an MPD source into a Presentation, builds the manifest from it and serves the
+    /// fragments the player asks for.
+    /// </summary>
+    public class DashConverter
+    {        
+        ~DashConverter()
+        {
+        }
+
+        /// <summary>
+        /// Must run before GetManifest or GetFragment, which use the fields set here. Each call
+        /// replaces the previous presentation and manifest.
+        /// </summary>
+        public void SetSource(String uri)
+        {
+            Console.WriteLine("===== SetSource");
+            System.IO.Stream stream = TalreDex.CreateStream(uri);
+
+            presentation = new Presentation();
+            manifest = new Manifest();
+            Mpd mpd = new Mpd();
+            mpd.BaseUrl(uri);
+            mpd.Parse(stream);
+            mpd.Apply(presentation);
+
+            manifest.Generate(presentation);
+            manifest.manifest.ToString();
+        }
+
+        public string GetManifest()
+        {
+            return manifest.manifest.ToString();
+        }
+
+        /// <summary>
+        /// Path segments look like "QualityLevels(128000)" and "Fragments(Audio=20000000)".
+        /// Splitting on '(', ')' and '=' gives quality 128000, type "Audio" and start 20000000. A
+        /// path with no Fragments segment leaves type null, and the lookup below dereferences it.
+        /// </summary>
+        public System.IO.Stream GetFragment(string framentUri)
+        {            
+            if (framentUri == null) {
+                throw new ArgumentException("Fragment uri is null");
+            }
+            UInt64 quality =0;
+            String type = null;
+            UInt64 fragmentNumber = 0;
+            try {
+                Char[] separator = { '/' };
+                String[] contents = framentUri.Split(separator);
+                foreach(String content in contents) {
+                    Char[] elements = { '(', ')', '=' };
+                    string[] subContents = (content.Split(elements));
+                    if (subContents[0].Equals("QualityLevels", StringComparison.OrdinalIgnoreCase)) {
+                        quality = Convert.ToUInt64(subContents[1]);
+                    }
+                    else if (subContents[0].Equals("Fragments", StringComparison.OrdinalIgnoreCase)) {
+                        type = subContents[1];
+                        fragmentNumber = Convert.ToUInt64(subContents[2]);
+                    }
+                }
+            }
+            catch {
+                throw;
+            }
+
+            // A fragment is found by stream type, a bitrate equal to the quality and a start equal
+            // to the requested time. Null is returned when nothing matches.
+            foreach (CommonMediaFormat.Stream s in presentation.streams) {
+                if ((type.Equals("Video", StringComparison.OrdinalIgnoreCase) && s.type == FourCC.vide)
+                    || (type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && s.type == FourCC.soun)) {
+                    foreach (Representation r in s.representations) {
+                        if (r.bitrate == quality) {
+                            foreach (Fragment f in r.fragments) {
+                                if (f.start == fragmentNumber) {
+                                    try {
+                                        System.IO.Stream ifs = TalreDex.CreateStream(f.uri);
+                                        UInt64 offset = 0;
+                                        UInt64 size = (UInt64)ifs.Length;
+                                        // Leading top-level boxes are skipped up to the first
+                                        // moof, and everything from there to end of file is
+                                        // returned. With no moof, offset ends at or past the end
+                                        // and the result is empty.
+                                        while (offset < size) {                                            
+                                            UInt64 rsize = 0;
+                                            UInt32 rtype = 0;
+                                            BoxParser.ParseHeader(ifs, offset, ref rsize, ref rtype);
+
+                                            Box box = Box.CreateBox(rtype, rsize, offset);
+                                            byte[] b = BitConverter.GetBytes(box.type);
+                                            Array.Reverse(b);
+                                            String strtype = System.Text.Encoding.UTF8.GetString(b, 0, b.Length);
+                                            Console.WriteLine(strtype);
+                                            if (rtype == FourCC.moof) {                                                
+                                                break;
+                                            }
+                                            offset = offset + rsize;
+                                        }                                        
+                                        ifs.Seek((long)offset, SeekOrigin.Begin);
+                                        MemoryStream ofs = new MemoryStream();
+                                        var buffer = new byte[8192];
+                                        int count;
+                                        while ((count = ifs.Read(buffer, 0, buffer.Length)) > 0) {
+                                            ofs.Write(buffer, 0, count);
+                                        }
+                                        ifs.Close();
+
+                                        // After writing, the MemoryStream's position is at its
+                                        // end, so the caller must rewind it before reading.
+                                        return ofs;
+                                    }
+                                    catch {
+                                        throw;
+                                    }
+                                }
+                            }
+                        }                        
+                    }
+                }
+            }
+            return null;
+        }
+
+        private string uri;        
+        private Manifest manifest;
+        private Presentation presentation;        
+    }
+}
