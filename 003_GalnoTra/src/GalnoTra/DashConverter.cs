@@ -113,8 +113,8 @@ namespace GalnoTra
                                         }
                                         ifs.Close();
 
-                                        // After writing, the MemoryStream's position is at its
-                                        // end, so the caller must rewind it before reading.
+                                        // Rewound so the caller reads the segment from its start.
+                                        ofs.Seek(0, SeekOrigin.Begin);
                                         return ofs;
                                     }
                                     catch {

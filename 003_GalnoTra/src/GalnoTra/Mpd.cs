@@ -652,12 +652,16 @@ namespace GalnoTra{
             }
             else if (representation.segmentTemplate != null && representation.segmentTemplate.segmentTimeline != null)
             {
-                UInt64 t;
+                UInt64 t = 0;
                 UInt64 du = 0;
 
                 foreach (var s in representation.segmentTemplate.segmentTimeline.ss)
                 {
-                    t = s.t;
+                    // An S without a t attribute (read as 0) follows on from the previous one.
+                    if (s.t != 0)
+                    {
+                        t = s.t;
+                    }
                     du = s.d;
                     uint rmax = s.r;
                     for (var r = 0U; r < rmax; r++)

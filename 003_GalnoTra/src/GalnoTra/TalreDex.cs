@@ -54,7 +54,17 @@ namespace GalnoTra
                 // for reading.
                 if (uri.StartsWith("http")) {
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
-                    stream = TalreDex.GetResponseStream(request);
+                    // The parsers seek and read Length, so the response is held in memory, as
+                    // Silverlight's buffered responses are; a network stream does neither.
+                    Stream response = TalreDex.GetResponseStream(request);
+                    stream = new MemoryStream();
+                    byte[] buffer = new byte[8192];
+                    int count;
+                    while ((count = response.Read(buffer, 0, buffer.Length)) > 0) {
+                        stream.Write(buffer, 0, count);
+                    }
+                    response.Close();
+                    stream.Seek(0, SeekOrigin.Begin);
                 }
                 else {
                     stream = new FileStream(uri, FileMode.Open, FileAccess.Read);

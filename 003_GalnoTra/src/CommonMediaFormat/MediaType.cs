@@ -1,0 +1,8 @@
+namespace CommonMediaFormat
+{
+    public enum MediaType
+    {
+        Media_Audio,
+        Media_Video
+    }
+}
