@@ -116,6 +116,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                             }
                             if (this.PackagecCllection.Count > 0)
                             {
+                                this.cboVODitemList.Visibility = Visibility.Visible;
+                                this.lblExpireDt.Visibility = Visibility.Visible;
                                 this.cboVODitemList.ItemsSource = this.PackagecCllection;
                                 // This restores the previously chosen index after rebinding.
                                 this.cboVODitemList.SelectedIndex = IntPrevius;

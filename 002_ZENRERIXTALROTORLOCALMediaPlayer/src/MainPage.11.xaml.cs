@@ -12,7 +12,6 @@ using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility;
 using System.Windows.Media.Effects;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Menu;
-using ZENRERIX.TALROTOR.LOCAL.Framework.Core.TreeView;
 using System.Windows.Browser;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Media;
 using System.Windows.Controls.Primitives;

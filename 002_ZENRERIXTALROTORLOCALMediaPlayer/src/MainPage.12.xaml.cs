@@ -17,7 +17,6 @@ using System.Windows.Interop;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Media;
-using ZENRERIX.TALROTOR.LOCAL.Framework.Core.TreeView;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Menu;
 using System.Windows.Resources;
 using System.Windows.Media.Animation;

@@ -10,16 +10,12 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.Web.Media.SmoothStreaming;
 using System.Windows.Media.Effects;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Common;
 using System.ComponentModel;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Controls;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Media;
-using ZENRERIX.TALROTOR.LOCAL.Framework.Core.TreeView;
 using System.Collections.Generic;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility;
 using System.Windows.Browser;
-using ZENRERIX.TALROTOR.SERVICE.PC.MediaPlayer.Extension;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Extension;
 using GalnoTra;
 using System.Windows.Messaging;
 using ZoneListBox;
@@ -28,8 +24,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 {
     public partial class MainPage : UserControl, INotifyPropertyChanged
     {
-        public static readonly DependencyProperty HeaderTitleProperty = DependencyProperty.Register("HeaderTitle", typeof(string), typeof(MainPage), new PropertyMetadata(string.Empty));
-
         /// <summary>
         /// Each running instance binds the first free numbered name, from msLocalMessageName + 0 up
         /// to mnMaxLocalMessage - 1. ListenFailedException means that name is already taken, so the
@@ -552,12 +546,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         {
             if (bShow)
             {
-                bdVolume.Visibility = Visibility.Visible;
+                bd_Volume.Visibility = Visibility.Visible;
                 Focus();
             }
             else
             {
-                bdVolume.Visibility = Visibility.Collapsed;
+                bd_Volume.Visibility = Visibility.Collapsed;
             }
         }
         private string GetVodListFileIndex(ListBoxItem PlaylstItem)

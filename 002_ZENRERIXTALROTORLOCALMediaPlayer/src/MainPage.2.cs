@@ -31,7 +31,6 @@ using GalnoTra;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Media;
 using System.Windows.Controls.Primitives;
 using System.Net.NetworkInformation;
-using ZENRERIX.TALROTOR.LOCAL.Framework.Core.TreeView;
 
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI;
 
@@ -217,7 +216,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 mMainPage.DestroyPlayFileStream();
                 mpiffSplitter = mp4;
             }
-            public delegate void onDelegate(string log);
         }
         /// <summary>
         /// The wait handle starts unsignalled and is set by Complete, so the End methods block

@@ -66,7 +66,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         private ObservableCollection<ContentsList> mPurchaseCollection = new ObservableCollection<ContentsList>();
         private ObservableCollection<PackageListItem> PackagecCllection = new ObservableCollection<PackageListItem>();
         private int currentPlayIndex = 0;
-        private double _lastVolume = 0;
         private bool _timeRemaining = false;
         /// <summary>
         /// Interval and Tick are set in the constructor, and only when elevated.
@@ -275,7 +274,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 // 50 ms is 20 ticks per second for the playback timer.
                 _playTimer.Interval = TimeSpan.FromMilliseconds(50);
                 _playTimer.Tick += new EventHandler(_playTimer_Tick);
-                _lastVolume = sliderVolume.Value;
+                volume = sliderVolume.Value;
 
                 btnList.Click += new RoutedEventHandler(btnList_Click);
                 btnListClose.Click += new RoutedEventHandler(btnListClose_Click);

@@ -534,6 +534,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             // This is remembered so a 6002 license failure can retry this same file.
             last_fullName = pFullName;
             last_pName = pName;
+            // A local file, not a stream, is now the one a 6002 licence failure retries.
+            last_broadURL = "";
+            last_drmKey = "";
             FileInfo oFileInfo = new FileInfo(pFullName);
             string sPath = oFileInfo.DirectoryName.ToString();
             DirectoryInfo oDirectoryInfo = new DirectoryInfo(sPath);

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.Web.Media.SmoothStreaming;
-using FavoriteBookmark;
 using System.Json;
 using System.Windows.Browser;
 using System.IO.IsolatedStorage;
@@ -106,6 +105,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         LoginChecked = true;
                         mnuLogOut.Text = "로그아웃";
                         GetDownloadList();
+                        GetPackageList();
                         // With no pending media source, the device popup opens at most once.
                         // Otherwise the pending file starts as DRM playback now that the user is
                         // logged in.
@@ -446,6 +446,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         private void SmoothPlayer_MediaOpened(object sender, RoutedEventArgs e)
         {
             _duration = SmoothPlayer.NaturalDuration.TimeSpan;
+            // The viewing logs report the total play time in whole seconds.
+            duration = Convert.ToInt32(Math.Round(_duration.TotalSeconds)).ToString();
             lblInfo.Visibility = Visibility.Collapsed;
             string duraionTime = String.Format("{0:00}:{1:00}:{2:00}", _duration.Hours, _duration.Minutes, _duration.Seconds);
             tbTotalTime.Text = duraionTime;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -21,7 +22,6 @@ using Microsoft.Web.Media.SmoothStreaming;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Media;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Menu;
-using ZENRERIX.TALROTOR.LOCAL.Framework.Core.TreeView;
 
 
 using System.Json;
@@ -166,32 +166,11 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         // The file name is kept for codes 060 and 100, whose dialogs can retry
                         // playback after they close.
                         FileInfo fileInfoChecker = new FileInfo(_MediaSourceUri);
-
-                        switch (resultMessage)
+                        if (resultMessage == "060" || resultMessage == "100")
                         {
-                            case "051":
-                                ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("컨텐츠 시청정보 에러", "해당 영상은 이용 기간이\n만료된 콘텐츠입니다.", MBox.Buttons.OK, MBox.Icons.Error);
-                                break;
-                            case "050":
-                                ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("컨텐츠 시청정보 에러", "구매하지 않은 콘텐츠입니다.\n현재 로그인한 아이디로 구매했는지 여부를 확인해주세요", MBox.Buttons.OK, MBox.Icons.Error);
-                                break;
-                            case "060":
-                                _filename = fileInfoChecker.Name;
-                                ModalDialogController.Launch<DeviceAdd>(new DeviceAdd(), OnDeviceAdd_Closed, DialogStyle.Modal);
-                                bResult = true;
-                                break;
-                            case "090":
-                                ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("컨텐츠 시청정보 에러", "유효하지 않은 콘텐츠입니다.\n현재 로그인한 아이디로 구매했는지 여부를 확인해주세요", MBox.Buttons.OK, MBox.Icons.Error);
-                                break;
-                            case "100":
-                                _filename = fileInfoChecker.Name;
-                                ModalDialogController.Launch<LogInPage>(new LogInPage(), OnLoginPage_Closed, DialogStyle.Modal);
-                                break;
-                            default:
-                                // Unknown codes show the message text sent by the rights server.
-                                ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("컨텐츠 시청정보 에러", JsonValue.Parse(drmJsonCd["body"]["result"]["message"].ToString()), MBox.Buttons.OK, MBox.Icons.Error, null);
-                                break;
+                            _filename = fileInfoChecker.Name;
                         }
+                        ShowContentAnswer(resultMessage, drmJsonCd);
                     });
                 }
             }
@@ -203,7 +182,127 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 });
             }
         } 
+
+        /// <summary>
+        /// Tells the user why the service refused to play a title, by its result code. 060 opens
+        /// device registration and 100 the login, whose close handlers play again.
+        /// </summary>
+        private void ShowContentAnswer(string resultMessage, dynamic drmJsonCd)
+        {
+            switch (resultMessage)
+            {
+                case "051":
+                    ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("컨텐츠 시청정보 에러", "해당 영상은 이용 기간이\n만료된 콘텐츠입니다.", MBox.Buttons.OK, MBox.Icons.Error);
+                    break;
+                case "050":
+                    ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("컨텐츠 시청정보 에러", "구매하지 않은 콘텐츠입니다.\n현재 로그인한 아이디로 구매했는지 여부를 확인해주세요", MBox.Buttons.OK, MBox.Icons.Error);
+                    break;
+                case "060":
+                    ModalDialogController.Launch<DeviceAdd>(new DeviceAdd(), OnDeviceAdd_Closed, DialogStyle.Modal);
+                    bResult = true;
+                    break;
+                case "090":
+                    ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("컨텐츠 시청정보 에러", "유효하지 않은 콘텐츠입니다.\n현재 로그인한 아이디로 구매했는지 여부를 확인해주세요", MBox.Buttons.OK, MBox.Icons.Error);
+                    break;
+                case "100":
+                    ModalDialogController.Launch<LogInPage>(new LogInPage(), OnLoginPage_Closed, DialogStyle.Modal);
+                    break;
+                default:
+                    // Unknown codes show the message text sent by the rights server.
+                    ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("컨텐츠 시청정보 에러", JsonValue.Parse(drmJsonCd["body"]["result"]["message"].ToString()), MBox.Buttons.OK, MBox.Icons.Error, null);
+                    break;
+            }
+        }
         #endregion 
+
+        #region [스트리밍 재생 - GetLivePlayList]
+        /// <summary>
+        /// Plays a purchased title: asks the service for its stream (common parameters, the media
+        /// code and the login cookies), then plays it with its licence settings, or without when
+        /// drmYn is not "True". The answer is read as the DRM answer in OnDrmPlayerCallBack is.
+        /// </summary>
+        private void GetLivePlayList(string vodCode, string drmYn)
+        {
+            legacy = new GatewayLegacy();
+            Dictionary<string, string> cookieInfo = legacy.GetCookieInfo();
+            Dictionary<string, string> streamInfo = legacy.SetCommonParameter();
+            streamInfo.Add("mediaCode", vodCode);
+            Uri streamUrl = new Uri(string.Format("{0}?{1}", config.REALTIME_CONTENT_VIEWING_INFO, legacy.GetParameterResult(streamInfo)));
+
+            // The viewing logs of this title report it by these fields; an episode's code starts
+            // with "E", as the purchase lists read it.
+            pMediaCode = vodCode;
+            pVodType = vodCode.Substring(0, 1);
+            pRelateMediaCode = string.Empty;
+            // A stream, not a local file, is now the one a 6002 licence failure retries.
+            last_fullName = "";
+            last_pName = "";
+
+            WebRequest.RegisterPrefix("http://", System.Net.Browser.WebRequestCreator.ClientHttp);
+            WebRequest.RegisterPrefix("https://", System.Net.Browser.WebRequestCreator.ClientHttp);
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(streamUrl);
+            req.CookieContainer = new CookieContainer();
+            if (cookieInfo != null)
+            {
+                foreach (KeyValuePair<string, string> cookie in cookieInfo)
+                {
+                    // With no Domain of its own, the cookie takes the API host.
+                    req.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new Cookie(cookie.Key, cookie.Value) { Path = "/", Expires = DateTime.UtcNow.AddDays(1) });
+                }
+            }
+            req.BeginGetResponse(AcyncCallback => OnLivePlayCallBack(AcyncCallback, drmYn), req);
+        }
+
+        private void OnLivePlayCallBack(IAsyncResult AcyncCallback, string drmYn)
+        {
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)AcyncCallback.AsyncState;
+                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(AcyncCallback);
+                dynamic streamJson = JsonValue.Parse(new StreamReader(response.GetResponseStream()).ReadToEnd());
+                string resultMessage = streamJson["body"]["result"]["code"].ToString().Replace("\"", "");
+
+                if (resultMessage != "000")
+                {
+                    this.Dispatcher.BeginInvoke(delegate() { ShowContentAnswer(resultMessage, streamJson); });
+                    return;
+                }
+
+                JsonValue stream = streamJson["body"]["stream"];
+                string broadURL = (string)JsonValue.Parse(stream["broadcast"]["broad_url"].ToString());
+                if (drmYn != bool.TrueString)
+                {
+                    this.Dispatcher.BeginInvoke(delegate() { PlayNonDRM(broadURL); });
+                    return;
+                }
+
+                JsonArray serverList = (JsonArray)stream["drm_license_server_list"];
+                string drmKey = (string)JsonValue.Parse(stream["drm_license_assertion"].ToString());
+                // As with a local file, no licence server means nothing plays.
+                string server = serverList.Count > 0 ? (string)serverList[0] : "";
+                if (server == "")
+                {
+                    return;
+                }
+                this.Dispatcher.BeginInvoke(delegate()
+                {
+                    // What a 6002 licence failure needs to retry on the next server.
+                    drm_license_server_list = serverList;
+                    drm_license_server_str = server;
+                    last_broadURL = broadURL;
+                    last_drmKey = drmKey;
+                    PlayDRM(broadURL, drmKey, drm_license_server_str);
+                });
+            }
+            catch (Exception)
+            {
+                this.Dispatcher.BeginInvoke(delegate()
+                {
+                    ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("", "네트워크 연결이 원활하지 않아 \n 콘텐츠를 재생할 수 없습니다.", MBox.Buttons.OK, MBox.Icons.Error);
+                });
+            }
+        }
+        #endregion
 
     }
 }

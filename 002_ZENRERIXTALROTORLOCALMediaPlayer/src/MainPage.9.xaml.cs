@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Menu;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Media;
-using ZENRERIX.TALROTOR.LOCAL.Framework.Core.TreeView;
 using System.Windows.Controls.Primitives;
 using Microsoft.Web.Media.SmoothStreaming;
 using System.Runtime.CompilerServices;

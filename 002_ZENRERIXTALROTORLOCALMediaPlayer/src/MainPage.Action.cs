@@ -14,11 +14,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Classes;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI;
 using Microsoft.Web.Media.SmoothStreaming;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility;
-using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Service;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Menu;
 using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Media;
 using System.Windows.Browser;
@@ -107,6 +105,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         btnlogOut.Visibility = Visibility.Visible;
                         btnlogin.Visibility = Visibility.Collapsed;
                         LoginChecked = true;
+                        GetPackageList();
                     });
                 }
                 else

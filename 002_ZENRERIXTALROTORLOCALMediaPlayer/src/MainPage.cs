@@ -283,7 +283,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         {
             SmoothPlayer.IsMuted = true;
             // The volume is saved before the slider is zeroed; the other order would save 0.
-            _lastVolume = sliderVolume.Value;
+            volume = sliderVolume.Value;
             sliderVolume.Value = 0;
             btnMuted.Visibility = Visibility.Visible;
             bd_Volume.Visibility = Visibility.Visible;

@@ -5,24 +5,14 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.ComponentModel;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Contents;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Auth;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
 using System.Windows.Browser;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Services;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Common;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Services.Vsp;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Services.Global;
 using System.Linq.Expressions;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Services.Auth;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Services.BookMark;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Data;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Services.Contents;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Controls;
-using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Services.Cnd;
+using MediaState = System.Windows.Media.MediaElementState;
 
 namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 {

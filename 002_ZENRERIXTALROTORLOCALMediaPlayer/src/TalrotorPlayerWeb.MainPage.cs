@@ -13,7 +13,6 @@ using ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility;
 
 using System.ComponentModel;
 using System.Windows.Controls.Primitives;
-using ZENRERIX.TALROTOR.LOCAL.Service.Tree;
 
 namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 {
