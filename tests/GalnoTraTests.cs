@@ -67,6 +67,17 @@ public class GalnoTraTests
     }
 
     [Fact]
+    public void ProtectedDashCarriesItsProtectionHeader()
+    {
+        DashConverter converter = new DashConverter();
+        converter.SetSource(Data("dash/protected.mpd"));
+
+        XElement header = XElement.Parse(converter.GetManifest()).Element("Protection").Element("ProtectionHeader");
+        Assert.Equal("{9a04f079-9840-4286-ab92-e65be0885f95}", (string)header.Attribute("SystemID"));
+        Assert.Equal("UExBQ0VIT0xERVI=", header.Value);
+    }
+
+    [Fact]
     public void DashIsReadOverHttp()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
