@@ -170,7 +170,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         {
                             _filename = fileInfoChecker.Name;
                         }
-                        ShowContentAnswer(resultMessage, drmJsonCd);
+                        ShowContentAnswer(resultMessage, (JsonValue)drmJsonCd);
                     });
                 }
             }
@@ -187,7 +187,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         /// Tells the user why the service refused to play a title, by its result code. 060 opens
         /// device registration and 100 the login, whose close handlers play again.
         /// </summary>
-        private void ShowContentAnswer(string resultMessage, dynamic drmJsonCd)
+        private void ShowContentAnswer(string resultMessage, JsonValue drmJsonCd)
         {
             switch (resultMessage)
             {
@@ -259,7 +259,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             {
                 HttpWebRequest request = (HttpWebRequest)AcyncCallback.AsyncState;
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(AcyncCallback);
-                dynamic streamJson = JsonValue.Parse(new StreamReader(response.GetResponseStream()).ReadToEnd());
+                JsonValue streamJson = JsonValue.Parse(new StreamReader(response.GetResponseStream()).ReadToEnd());
                 string resultMessage = streamJson["body"]["result"]["code"].ToString().Replace("\"", "");
 
                 if (resultMessage != "000")
