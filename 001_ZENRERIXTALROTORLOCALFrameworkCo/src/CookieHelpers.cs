@@ -1,19 +1,22 @@
-using System.IO.IsolatedStorage;
+using System.Runtime.InteropServices;
 
 namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility
 {
     public static class CookieHelpers
     {
+        [DllImport("wininet.dll", SetLastError = true, CharSet = CharSet.Auto)]
+        private static extern bool InternetSetCookie(string lpszUrlName, string lbszCookieName, string lpszCookieData);
+
         /// <summary>
-        /// Drops the stored login cookies that GatewayLegacy.GetCookieInfo reads.
+        /// Expires the browser's _talrotor_token cookies that MainPage.OnDeviceOpenPopup sets for the
+        /// dev and API domains. The stored login (CookieExCookies) is left to MainPage.OnLogOut.
         /// </summary>
         public static void ClearCookie()
         {
-            IsolatedStorageSettings site = IsolatedStorageSettings.SiteSettings;
-            if (site.Contains("CookieExCookies"))
-            {
-                site.Remove("CookieExCookies");
-            }
+            Config config = new Config();
+            string expired = "; expires=Thu, 01-Jan-1970 00:00:00 GMT";
+            InternetSetCookie(config.TALROTOR_DEV_DOMAIN, "_talrotor_token", expired);
+            InternetSetCookie(config.TALROTOR_API_DOMAIN, "_talrotor_token", expired);
         }
     }
 }

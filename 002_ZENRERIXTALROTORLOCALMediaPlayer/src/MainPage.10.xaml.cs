@@ -53,7 +53,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     foreach (KeyValuePair<string, string> data in cookies)
                     {
                         Cookie cookie = new Cookie(data.Key, data.Value);
-                        cookie.Domain = ".streamservice.example";
                         cookie.Path = "/";
                         // Each cookie gets an expiry a day ahead so the container keeps it for the
                         // request.

@@ -608,9 +608,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 {
                     foreach (KeyValuePair<string, string> cookie in cookieInfo)
                     {
-                        // Every login cookie is attached for the API domain, with the wider
-                        // domain, the root path and a one-day expiry.
-                        req.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new Cookie(cookie.Key, cookie.Value) { Domain = ".media-service.example", Path = "/", Expires = DateTime.UtcNow.AddDays(1) });
+                        // Every login cookie is attached for the API host (no Domain of its
+                        // own), with the root path and a one-day expiry.
+                        req.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new Cookie(cookie.Key, cookie.Value) { Path = "/", Expires = DateTime.UtcNow.AddDays(1) });
                     }
                 }
 

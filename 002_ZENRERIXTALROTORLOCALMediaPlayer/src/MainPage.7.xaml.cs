@@ -669,7 +669,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     foreach (KeyValuePair<string, string> info in logCookInfo)
                     {
                         // Each stored login cookie is sent with a one-day expiry.
-                        req.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new Cookie(info.Key, info.Value) { Domain = ".media-service.example", Path = "/", Expires = DateTime.UtcNow.AddDays(1) });
+                        req.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new Cookie(info.Key, info.Value) { Path = "/", Expires = DateTime.UtcNow.AddDays(1) });
                     }
                     // The request goes out only when logged in and cookie info exists. Otherwise
                     // nothing is sent and no message is shown.

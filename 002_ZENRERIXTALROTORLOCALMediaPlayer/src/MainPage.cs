@@ -167,10 +167,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             if (cookies != null)
                 foreach (var item in cookies)
                 {
-                    // Each stored cookie is re-sent under the API domain with a one-day expiry.
-                    // The cookie Domain has to fit the host of TALROTOR_API_DOMAIN, or
-                    // CookieContainer.Add throws.
-                    request.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new System.Net.Cookie(item.Key, item.Value) { Domain = ".mediaservice.example", Path = "/", Expires = System.DateTime.UtcNow.AddDays(1) });
+                    // Each stored cookie is re-sent to the API host with a one-day expiry; with
+                    // no Domain of its own it takes that host, which CookieContainer.Add accepts.
+                    request.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new System.Net.Cookie(item.Key, item.Value) { Path = "/", Expires = System.DateTime.UtcNow.AddDays(1) });
                 }
             // Fire-and-forget: nothing waits for this request to finish.
             request.BeginGetResponse(new AsyncCallback(GetViewingWatchLog), request);
@@ -229,7 +228,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             if (cookies != null)
                 foreach (var item in cookies)
                 {
-                    request.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new System.Net.Cookie(item.Key, item.Value) { Domain = ".mediaservice.example", Path = "/", Expires = System.DateTime.UtcNow.AddDays(1) });
+                    request.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new System.Net.Cookie(item.Key, item.Value) { Path = "/", Expires = System.DateTime.UtcNow.AddDays(1) });
                 }
             request.BeginGetResponse(new AsyncCallback(GetViewingWatchLog), request);
         }

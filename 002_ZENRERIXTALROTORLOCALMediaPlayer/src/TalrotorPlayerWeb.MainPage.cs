@@ -55,7 +55,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 {
                     foreach (KeyValuePair<string, string> pair in loginInfo)
                     {
-                        request.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new System.Net.Cookie(pair.Key, pair.Value) { Domain = ".talrotor.com", Path = "/", Expires = DateTime.UtcNow.AddDays(1) });
+                        request.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new System.Net.Cookie(pair.Key, pair.Value) { Path = "/", Expires = DateTime.UtcNow.AddDays(1) });
                     }
 
                     // The request is sent only when signed in and cookie info exists. Otherwise
