@@ -233,6 +233,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 this.MouseLeftButtonUp += new MouseButtonEventHandler(OnMouseLeftButtonUp);
                 this.MouseRightButtonDown += new MouseButtonEventHandler(OnMouseRightButtonDown);
                 this.MouseRightButtonUp += new MouseButtonEventHandler(OnMouseRightButtonUp);
+                this.MouseEnter += new MouseEventHandler(OnMouseEnter);
 
                 // MenuPopUp
                 btnMenu.Click += new RoutedEventHandler(OnMenuClicked);

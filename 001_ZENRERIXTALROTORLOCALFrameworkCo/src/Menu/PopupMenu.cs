@@ -58,8 +58,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Menu
 
     /// <summary>
     /// One line of a PopupMenu. An item with a Child menu opens it below itself while the pointer
-    /// is on the item; any other item is chosen with a left click, which raises Click and its
-    /// menu's ItemSelected.
+    /// is on the item; any other item is chosen with a left press, which raises Click and its
+    /// menu's ItemSelected before the press reaches the page (which hides the menus).
     /// </summary>
     public class PopupMenuItem : StackPanel
     {
@@ -75,7 +75,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Menu
             label.Margin = new Thickness(12, 5, 12, 5);
             Children.Add(label);
             MouseEnter += OnItemMouseEnter;
-            MouseLeftButtonUp += OnItemMouseLeftButtonUp;
+            MouseLeftButtonDown += OnItemMouseLeftButtonDown;
         }
 
         public string Text
@@ -114,14 +114,17 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Menu
             }
         }
 
-        private void OnItemMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void OnItemMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // A click on a child menu's item bubbles up here after that item has handled it.
-            if (e.Handled || child != null)
+            // An item with a child menu chooses nothing, and a press on one of the child's items
+            // bubbles up here after that item was chosen; it stops here so that the page neither
+            // hides the menu nor drags the window. A chosen item leaves the press unhandled, so
+            // its other MouseLeftButtonDown handlers still run.
+            if (child != null)
             {
+                e.Handled = true;
                 return;
             }
-            e.Handled = true;
             if (Click != null)
             {
                 Click(this, new RoutedEventArgs());
