@@ -105,17 +105,7 @@ namespace GalnoTra
                                             offset = offset + rsize;
                                         }                                        
                                         ifs.Seek((long)offset, SeekOrigin.Begin);
-                                        MemoryStream ofs = new MemoryStream();
-                                        var buffer = new byte[8192];
-                                        int count;
-                                        while ((count = ifs.Read(buffer, 0, buffer.Length)) > 0) {
-                                            ofs.Write(buffer, 0, count);
-                                        }
-                                        ifs.Close();
-
-                                        // Rewound so the caller reads the segment from its start.
-                                        ofs.Seek(0, SeekOrigin.Begin);
-                                        return ofs;
+                                        return TalreDex.ReadToMemory(ifs);
                                     }
                                     catch {
                                         throw;

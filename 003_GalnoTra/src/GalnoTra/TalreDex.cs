@@ -56,15 +56,7 @@ namespace GalnoTra
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
                     // The parsers seek and read Length, so the response is held in memory, as
                     // Silverlight's buffered responses are; a network stream does neither.
-                    Stream response = TalreDex.GetResponseStream(request);
-                    stream = new MemoryStream();
-                    byte[] buffer = new byte[8192];
-                    int count;
-                    while ((count = response.Read(buffer, 0, buffer.Length)) > 0) {
-                        stream.Write(buffer, 0, count);
-                    }
-                    response.Close();
-                    stream.Seek(0, SeekOrigin.Begin);
+                    stream = TalreDex.ReadToMemory(TalreDex.GetResponseStream(request));
                 }
                 else {
                     stream = new FileStream(uri, FileMode.Open, FileAccess.Read);
@@ -77,6 +69,22 @@ namespace GalnoTra
             }
         }
         
+        /// <summary>
+        /// The rest of source in a new MemoryStream, rewound to its start; source is closed.
+        /// </summary>
+        public static MemoryStream ReadToMemory(Stream source)
+        {
+            MemoryStream memory = new MemoryStream();
+            var buffer = new byte[8192];
+            int count;
+            while ((count = source.Read(buffer, 0, buffer.Length)) > 0) {
+                memory.Write(buffer, 0, count);
+            }
+            source.Close();
+            memory.Seek(0, SeekOrigin.Begin);
+            return memory;
+        }
+
         public static byte ReadUInt8(Stream stream)
         {
             try {
