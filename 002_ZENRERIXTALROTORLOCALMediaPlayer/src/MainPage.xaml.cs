@@ -13,6 +13,7 @@ using System.Linq.Expressions;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer;
 using ZENRERIX.TALROTOR.LOCAL.MediaPlayer.Controls;
 using MediaState = System.Windows.Media.MediaElementState;
+using MarkerEventHandler = ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.Marker.MarkerEventHandler;
 
 namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 {
