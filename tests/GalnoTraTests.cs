@@ -1,8 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Xml.Linq;
 using GalnoTra;
@@ -129,6 +131,122 @@ public class GalnoTraTests
         Assert.Equal("moof", System.Text.Encoding.ASCII.GetString(served, 4, 4));
         Assert.Equal(segment.Skip(segment.Length - served.Length).ToArray(), served);
         Assert.Null(converter.GetFragment("QualityLevels(9000)/Fragments(video=10240)"));
+    }
+
+    // A manifest of the given periods, written beside the segments in dir and set as the source.
+    static DashConverter DashIn(string dir, string name, params string[] periods)
+    {
+        string path = Path.Combine(dir, name);
+        File.WriteAllText(path, "<MPD xmlns=\"urn:mpeg:dash:schema:mpd:2011\" type=\"static\" mediaPresentationDuration=\"PT2.0S\">"
+            + String.Concat(periods) + "</MPD>");
+        DashConverter converter = new DashConverter();
+        converter.SetSource(path);
+        return converter;
+    }
+
+    static string Period(string segments)
+    {
+        return "<Period><AdaptationSet contentType=\"video\"><Representation id=\"0\" bandwidth=\"8000\">"
+            + segments + "</Representation></AdaptationSet></Period>";
+    }
+
+    [Fact]
+    public void DashSegmentFormsAndPeriodsAreRead()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        Directory.CreateDirectory(dir);
+        try {
+            foreach (string name in new[] { "init-0.m4s", "chunk-0-0.m4s", "chunk-0-10240.m4s" }) {
+                File.Copy(Data("dash/" + name), Path.Combine(dir, name));
+            }
+            // The same two segments under their $Number$ names.
+            File.Copy(Data("dash/chunk-0-0.m4s"), Path.Combine(dir, "chunk-0-1.m4s"));
+            File.Copy(Data("dash/chunk-0-10240.m4s"), Path.Combine(dir, "chunk-0-2.m4s"));
+
+            // r="-1" repeats to the end, $Number$ counts from 1, and the self-closing
+            // Initialization's sourceURL is relative to the manifest.
+            string numbered = Period("<SegmentTemplate timescale=\"10240\" media=\"chunk-$RepresentationID$-$Number$.m4s\">"
+                + "<Initialization sourceURL=\"init-0.m4s\"/>"
+                + "<SegmentTimeline><S t=\"0\" d=\"10240\" r=\"-1\"/></SegmentTimeline></SegmentTemplate>");
+            AssertDashServed(DashIn(dir, "numbered.mpd", numbered));
+
+            AssertDashServed(DashIn(dir, "listed.mpd", Period("<SegmentList timescale=\"10240\" duration=\"10240\">"
+                + "<Initialization sourceURL=\"init-0.m4s\"/>"
+                + "<SegmentURL media=\"chunk-0-0.m4s\"/><SegmentURL media=\"chunk-0-10240.m4s\"/></SegmentList>")));
+
+            // A self-closing template still gives the representation its initialization.
+            XElement level = XElement.Parse(DashIn(dir, "template.mpd", Period("<SegmentTemplate timescale=\"10240\" duration=\"10240\""
+                + " initialization=\"init-$RepresentationID$.m4s\" media=\"chunk-$RepresentationID$-$Number$.m4s\"/>")).GetManifest())
+                .Element("StreamIndex").Element("QualityLevel");
+            Assert.Equal("8000", (string)level.Attribute("Bitrate"));
+            Assert.NotNull(level.Attribute("CodecPrivateData"));
+
+            // Each period's adaptation set is one stream.
+            Assert.Equal(2, XElement.Parse(DashIn(dir, "periods.mpd", numbered, numbered).GetManifest()).Elements("StreamIndex").Count());
+        }
+        finally {
+            Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
+    public void DurationsReadEveryDesignatorInAnyCulture()
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            Assert.Equal(2500000UL, Mpd.GetISO08061DurationUs("PT2.5S"));
+            // One month counts 30 days; the M after T is minutes.
+            Assert.Equal((32 * 86400UL + 3 * 60 + 2) * 1000000, Mpd.GetISO08061DurationUs("P0Y1M2DT0H3M2S"));
+        }
+        finally {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
+    // clip.ismv with every fourcc "from" written as "to".
+    static string Patched(params string[] fromTo)
+    {
+        string text = new string(File.ReadAllBytes(Data("clip.ismv")).Select(b => (char)b).ToArray());
+        for (int i = 0; i < fromTo.Length; i += 2) {
+            text = text.Replace(fromTo[i], fromTo[i + 1]);
+        }
+        string path = Path.GetTempFileName();
+        File.WriteAllBytes(path, text.Select(c => (byte)c).ToArray());
+        return path;
+    }
+
+    [Fact]
+    public void OtherSampleEntriesAndProtectionHeaderVersions()
+    {
+        PIFFSplitter plain = new PIFFSplitter();
+        plain.SetSource(Data("clip.ismv"));
+        string codec = (string)XElement.Parse(plain.GetManifest()).Element("StreamIndex").Element("QualityLevel").Attribute("CodecPrivateData");
+
+        // avc3 carries its avcC as avc1 does; an MPEG-4 Part 2 entry carries an esds instead.
+        string avc3 = Patched("avc1", "avc3");
+        string mp4v = Patched("avc1", "mp4v", "avcC", "esds");
+        try {
+            PIFFSplitter splitter = new PIFFSplitter();
+            splitter.SetSource(avc3);
+            Assert.Equal(codec, (string)XElement.Parse(splitter.GetManifest()).Element("StreamIndex").Element("QualityLevel").Attribute("CodecPrivateData"));
+            splitter.SetSource(mp4v);
+            Assert.Equal("32", (string)XElement.Parse(splitter.GetManifest()).Element("StreamIndex").Element("QualityLevel").Attribute("MaxWidth"));
+        }
+        finally {
+            File.Delete(avc3);
+            File.Delete(mp4v);
+        }
+
+        // A moov whose version 1 pssh lists one key ID before its four bytes of data.
+        byte[] moov = Encoding.ASCII.GetBytes("\0\0\0\x40moov\0\0\0\x38pssh\x01\0\0\0").Concat(new byte[16])
+            .Concat(new byte[] { 0, 0, 0, 1 }).Concat(Enumerable.Repeat((byte)9, 16))
+            .Concat(new byte[] { 0, 0, 0, 4, 1, 2, 3, 4 }).ToArray();
+        BoxParser parser = new BoxParser();
+        parser.Parse(new MemoryStream(moov), 0, (ulong)moov.Length);
+        CommonMediaFormat.Presentation presentation = new CommonMediaFormat.Presentation();
+        parser.Apply(presentation);
+        Assert.Equal(new byte[] { 1, 2, 3, 4 }, presentation.rmheader);
     }
 
     [Fact]

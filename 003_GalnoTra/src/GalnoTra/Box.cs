@@ -225,6 +225,15 @@ namespace GalnoTra
             try
             {
                 systemId = TalreDex.Read(stream, 16);
+                // Version 1 lists its key IDs, 16 bytes each, before the data size.
+                if (version > 0)
+                {
+                    uint kidCount = TalreDex.ReadUInt32(stream);
+                    for (uint i = 0; i < kidCount; i++)
+                    {
+                        TalreDex.Read(stream, 16);
+                    }
+                }
                 dataSize = TalreDex.ReadUInt32(stream);
                 ulong position = (ulong)stream.Position;
                 if (offset + size < position || dataSize > offset + size - position)
@@ -382,11 +391,10 @@ namespace GalnoTra
                     throw new FormatException("mdhd: invaild version.");
                 }
                 ulong lang = TalreDex.ReadUInt16(stream);
-                char[] letters = new char[4];
+                char[] letters = new char[3];
                 letters[0] = (char)(((lang >> 10) & 0x1f) + 0x60);
                 letters[1] = (char)(((lang >> 5) & 0x1f) + 0x60);
                 letters[2] = (char)((lang & 0x1f) + 0x60);
-                letters[3] = '\0';
                 language = new String(letters);
                 TalreDex.ReadUInt16(stream); //predefined
             }
@@ -670,6 +678,13 @@ namespace GalnoTra
 
     public class Avc3Box : VisualSampleEnty
     {
+        public override bool hasChild
+        {
+            get
+            {
+                return true;
+            }
+        }
         public override void ParseProperties(Stream stream)
         {
             try
@@ -845,7 +860,7 @@ namespace GalnoTra
                     reference.referenceSize = (refer & 0x7FFFFFFF);
                     reference.subsegmentDuration = TalreDex.ReadUInt32(stream);
                     refer = TalreDex.ReadUInt32(stream);
-                    reference.containsRAP = ((refer & 0x80000000) == 0x80000000 ? false : true);
+                    reference.containsRAP = ((refer & 0x80000000) == 0x80000000 ? true : false);
                     reference.RAPDeltaTime = (refer & 0x7FFFFFFF);
                     references.Add(reference);
                 }

@@ -167,12 +167,13 @@ namespace GalnoTra
                     if (psshBox != null) {
                         presentation.isEnctyped = true;
                         // systemId is held in big-endian order, while Guid(byte[]) reads its first
-                        // three fields little-endian, so they are swapped in place (4, 2, 2
-                        // bytes). A second pass over the same box would swap them back.
-                        Array.Reverse(psshBox.systemId, 0, 4);
-                        Array.Reverse(psshBox.systemId, 4, 2);
-                        Array.Reverse(psshBox.systemId, 6, 2);
-                        presentation.systemId = new System.Guid(psshBox.systemId);
+                        // three fields little-endian, so a copy has them swapped (4, 2, 2 bytes)
+                        // and the box keeps its own bytes for a later Apply.
+                        byte[] systemId = (byte[])psshBox.systemId.Clone();
+                        Array.Reverse(systemId, 0, 4);
+                        Array.Reverse(systemId, 4, 2);
+                        Array.Reverse(systemId, 6, 2);
+                        presentation.systemId = new System.Guid(systemId);
 
                         // With several protection headers, the last one applied wins.
                         presentation.rmheader = psshBox.data;
@@ -241,15 +242,17 @@ namespace GalnoTra
         }
 
         /// <summary>
-        /// The order matches the AAC sampling-frequency index, and each channel count equals its
-        /// own index. codecData below relies on both.
+        /// The order matches the AAC sampling-frequency index, and each channel count stands at its
+        /// channel configuration: counts 0 to 6 at their own index, 8 channels at 7. codecData
+        /// below relies on both.
         /// </summary>
         public static UInt32[] kSamplingRate = { 96000, 88200, 64000, 48000, 44100, 32000, 24000, 22050, 16000, 12000, 11025, 8000, 7350 };
-        public static UInt32[] kChannelCount = { 0, 1, 2, 3, 4, 5, 6, 7, 8 };
+        public static UInt32[] kChannelCount = { 0, 1, 2, 3, 4, 5, 6, 8 };
 
         /// <summary>
         /// The sample entry sets mediaInfo before recursing. The esds and avcC branches cast
-        /// mediaInfo, so they work only when nested under a matching sample entry.
+        /// mediaInfo, so they work only when nested under a matching sample entry; an esds under
+        /// a video sample entry is passed over.
         /// </summary>
         private void ApplyRepresentation(Box box, Representation representation) 
         {
@@ -279,7 +282,7 @@ namespace GalnoTra
 
                     ApplyRepresentation(child, representation);
                 }
-                else if (child.type == FourCC.esds) {
+                else if (child.type == FourCC.esds && representation.mediaInfo is AudioInfo) {
                     EsdsBox esdsBox = (EsdsBox)child;
 
                     // sample rate index

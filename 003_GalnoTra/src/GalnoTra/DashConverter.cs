@@ -28,7 +28,12 @@ namespace GalnoTra
             manifest = new Manifest();
             Mpd mpd = new Mpd();
             mpd.BaseUrl(uri);
-            mpd.Parse(stream);
+            try {
+                mpd.Parse(stream);
+            }
+            finally {
+                stream.Close();
+            }
             mpd.Apply(presentation);
 
             manifest.Generate(presentation);
@@ -43,7 +48,7 @@ namespace GalnoTra
         /// <summary>
         /// Path segments look like "QualityLevels(128000)" and "Fragments(Audio=20000000)".
         /// Splitting on '(', ')' and '=' gives quality 128000, type "Audio" and start 20000000. A
-        /// path with no Fragments segment leaves type null, and the lookup below dereferences it.
+        /// path with no Fragments segment is refused as a bad request.
         /// </summary>
         public System.IO.Stream GetFragment(string framentUri)
         {            
@@ -71,6 +76,9 @@ namespace GalnoTra
             catch {
                 throw;
             }
+            if (type == null) {
+                throw new ArgumentException("Fragment uri has no Fragments segment");
+            }
 
             // A fragment is found by stream type, a bitrate equal to the quality and a start equal
             // to the requested time. Null is returned when nothing matches.
@@ -81,8 +89,8 @@ namespace GalnoTra
                         if (r.bitrate == quality) {
                             foreach (Fragment f in r.fragments) {
                                 if (f.start == fragmentNumber) {
+                                    System.IO.Stream ifs = TalreDex.CreateStream(f.uri);
                                     try {
-                                        System.IO.Stream ifs = TalreDex.CreateStream(f.uri);
                                         UInt64 offset = 0;
                                         UInt64 size = (UInt64)ifs.Length;
                                         // Leading top-level boxes are skipped up to the first
@@ -109,6 +117,9 @@ namespace GalnoTra
                                     }
                                     catch {
                                         throw;
+                                    }
+                                    finally {
+                                        ifs.Close();
                                     }
                                 }
                             }

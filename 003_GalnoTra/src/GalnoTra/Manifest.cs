@@ -53,9 +53,8 @@ namespace GalnoTra
                     new XAttribute("Chunks", first == null ? 0 : first.fragments.Count),
                     new XAttribute("QualityLevels", stream.representations.Count),
                     new XAttribute("Url", String.Format("QualityLevels({{bitrate}})/Fragments({0}={{start time}})", name)));
-                // mdhd gives the language as a C string, so its terminating NUL is dropped.
                 if (name == "audio" && stream.language != null) {
-                    index.Add(new XAttribute("Language", stream.language.TrimEnd('\0')));
+                    index.Add(new XAttribute("Language", stream.language));
                 }
 
                 for (int i = 0; i < stream.representations.Count; i++) {

@@ -48,7 +48,8 @@ namespace GalnoTra{
             char[] sp = { '/' };
             string[] strArray = uri.Split(sp);
             string file = strArray[strArray.Length - 1];
-            baseUrl = uri.Replace(file, "");
+            // Only the last segment is cut, which is empty when the address ends in a slash.
+            baseUrl = uri.Substring(0, uri.Length - file.Length);
         }
 
     	public static UInt64 GetISO08061DurationUs(string duration)
@@ -57,10 +58,28 @@ namespace GalnoTra{
     		UInt64 durationUs = 0;
             char[] dur = duration.ToCharArray();
             StringBuilder sb = new StringBuilder();
+            // An M before the T (or with no T) is months, after it minutes.
+            int timeStart = duration.IndexOf('T');
 
     		for(int i = 0; i < dur.Length; i++)
     		{
     			if( dur[i] == 'P' || dur[i] == 'T' )continue;
+    			else if( dur[i] == 'Y' )
+    			{
+    				// A year counts as 365 days and a month as 30.
+    				durationUs += (Convert.ToUInt64(sb.ToString()) * 365 * 24 * 60 * 60 * 1000000);
+    				sb.Clear();
+    			}
+    			else if( dur[i] == 'M' && (timeStart < 0 || i < timeStart) )
+    			{
+    				durationUs += (Convert.ToUInt64(sb.ToString()) * 30 * 24 * 60 * 60 * 1000000);
+    				sb.Clear();
+    			}
+    			else if( dur[i] == 'D' )
+    			{
+    				durationUs += (Convert.ToUInt64(sb.ToString()) * 24 * 60 * 60 * 1000000);
+    				sb.Clear();
+    			}
     			else if( dur[i] == 'H' )
     			{
     				durationUs += (Convert.ToUInt64(sb.ToString()) * 60 * 60 * 1000000);
@@ -73,7 +92,7 @@ namespace GalnoTra{
     			}
     			else if( dur[i] == 'S' )
     			{
-    				durationUs += (UInt64)((Convert.ToDouble(sb.ToString()) * 1000000));
+    				durationUs += (UInt64)((Convert.ToDouble(sb.ToString(), System.Globalization.CultureInfo.InvariantCulture) * 1000000));
     				sb.Clear();
     			}
     			else
@@ -226,8 +245,6 @@ namespace GalnoTra{
                                 estate = Element_State.Element_Representation;
                                 rpst = new Representation();
                                 rpst.Parse(reader);
-                                if (!reader.IsEmptyElement) { break; }
-                                aset.representations.Add(rpst);
                                 break;
                             case SegmentTemplate.e_SegmentTemplate:
                                 sstate = Segment_State.Segment_Template;
@@ -241,8 +258,6 @@ namespace GalnoTra{
                             case S.e_S:
                                 s = new S();
                                 s.Parse(reader);
-                                if (!reader.IsEmptyElement) { break; }
-                                stml.ss.Add(s);
                                 break;
                             case BaseURL.e_BaseURL:
                                 burl = new BaseURL();
@@ -298,6 +313,8 @@ namespace GalnoTra{
                                 }
                                 break;
                         }
+                        // A self-closing element has no end element, so it is closed here.
+                        if (reader.IsEmptyElement) { goto case XmlNodeType.EndElement; }
                         break;
                     case XmlNodeType.Text:
                         Console.WriteLine("===== text : {0}", reader.Value);
@@ -472,12 +489,16 @@ namespace GalnoTra{
                         if (aset.segmentTemplate != null && rpst.segmentTemplate == null) { rpst.segmentTemplate = aset.segmentTemplate; }
                         if (aset.segmentList != null && rpst.segmentList == null) { rpst.segmentList = aset.segmentList; }
 
+                        // Without a template, the timescale, duration and initialization are the
+                        // SegmentList's.
+                        MultipleSegmentBaseInformation segments = (MultipleSegmentBaseInformation)rpst.segmentTemplate ?? rpst.segmentList;
+
                         string init = null;
-                        if (rpst.segmentTemplate.initialization != null)
+                        if (segments.initialization != null)
                         {
-                            init = rpst.segmentTemplate.initialization.sourceURL;
+                            init = String.Format("{0}{1}", baseUrl, segments.initialization.sourceURL);
                         }
-                        else if (rpst.segmentTemplate.initialization_format != null)
+                        else if (rpst.segmentTemplate != null && rpst.segmentTemplate.initialization_format != null)
                         {
                             init = GetUrlFormat(rpst.segmentTemplate.initialization_format, baseUrl, rpst.id, 0, rpst.bandwidth, 0);
                         }
@@ -486,16 +507,23 @@ namespace GalnoTra{
 
                         rpst.presentation = new CommonMediaFormat.Presentation();
                         var init_parser = new BoxParser();
-                        init_parser.Parse(init_stream, 0, (ulong)init_stream.Length, 0);
+                        try
+                        {
+                            init_parser.Parse(init_stream, 0, (ulong)init_stream.Length, 0);
+                        }
+                        finally
+                        {
+                            init_stream.Close();
+                        }
                         init_parser.Apply(rpst.presentation);
 
-                        if (rpst.segmentTemplate.timescale == 0)
+                        if (segments.timescale == 0)
                         {
-                            rpst.segmentTemplate.timescale = (uint)rpst.presentation.streams[0].timescale;
+                            segments.timescale = (uint)rpst.presentation.streams[0].timescale;
                         }
-                        else if ((rpst.segmentTemplate.duration == 0) && (rpst.presentation.streams[0].duration != 0) && (rpst.presentation.streams[0].timescale != 0))
+                        else if ((segments.duration == 0) && (rpst.presentation.streams[0].duration != 0) && (rpst.presentation.streams[0].timescale != 0))
                         {
-                            rpst.segmentTemplate.duration = rpst.presentation.streams[0].duration * rpst.segmentTemplate.timescale / rpst.presentation.streams[0].timescale;
+                            segments.duration = rpst.presentation.streams[0].duration * segments.timescale / rpst.presentation.streams[0].timescale;
                         }
 
                         if (aset.contentProtections.Count == 0 && rpst.contentProtections.Count != 0)
@@ -512,10 +540,8 @@ namespace GalnoTra{
 
         private void ApplyInternal(CommonMediaFormat.Presentation presentation)
         {
-            foreach (var period in periods)
-            {
-                ApplyPresentation(presentation);
-            }
+            // ApplyPresentation walks every period itself.
+            ApplyPresentation(presentation);
         }
 
         private void ApplyPresentation(CommonMediaFormat.Presentation presentation)
@@ -619,15 +645,16 @@ namespace GalnoTra{
                 }
             }
 
-            stream.timescale = adaptationSet.representations[0].segmentTemplate.timescale;
+            MultipleSegmentBaseInformation segments = (MultipleSegmentBaseInformation)adaptationSet.representations[0].segmentTemplate ?? adaptationSet.representations[0].segmentList;
+            stream.timescale = segments.timescale;
 
-            if (adaptationSet.representations[0].segmentTemplate.duration == 0)
+            if (segments.duration == 0)
             {
                 stream.duration = mediaPresentationDuration * stream.timescale / 1000000;
             }
             else
             {
-                stream.duration = adaptationSet.representations[0].segmentTemplate.duration;
+                stream.duration = segments.duration;
             }
 
             foreach (var rpst in adaptationSet.representations)
@@ -645,15 +672,25 @@ namespace GalnoTra{
 
             if (representation.segmentList != null)
             {
+                // Each SegmentURL is one segment of the list's duration, in order from time 0.
+                UInt64 t = 0;
                 foreach (var url in representation.segmentList.segmentURLs)
                 {
                     var uri = url.media;
+                    var fragment = new CommonMediaFormat.Fragment();
+                    fragment.uri = String.Format("{0}{1}", baseUrl, uri);
+                    fragment.duration = representation.segmentList.duration;
+                    fragment.start = t;
+                    t = t + fragment.duration;
+
+                    representation2.fragments.Add(fragment);
                 }
             }
             else if (representation.segmentTemplate != null && representation.segmentTemplate.segmentTimeline != null)
             {
                 UInt64 t = 0;
                 UInt64 du = 0;
+                UInt64 number = representation.segmentTemplate.startNumber;
 
                 foreach (var s in representation.segmentTemplate.segmentTimeline.ss)
                 {
@@ -664,10 +701,19 @@ namespace GalnoTra{
                     }
                     du = s.d;
                     uint rmax = s.r;
+                    if (rmax == 0 && du != 0)
+                    {
+                        // r="-1": the segment repeats up to the next S's t or the presentation's end.
+                        List<S> ss = representation.segmentTemplate.segmentTimeline.ss;
+                        int next = ss.IndexOf(s) + 1;
+                        UInt64 end = (next < ss.Count && ss[next].t != 0) ? ss[next].t : mediaPresentationDuration * representation.segmentTemplate.timescale / 1000000;
+                        rmax = end > t ? (uint)((end - t + du - 1) / du) : 1;
+                    }
                     for (var r = 0U; r < rmax; r++)
                     {
                         var fragment = new CommonMediaFormat.Fragment();
-                        fragment.uri = GetUrlFormat(representation.segmentTemplate.media_format, baseUrl, representation.id, 0, representation.bandwidth, t);
+                        fragment.uri = GetUrlFormat(representation.segmentTemplate.media_format, baseUrl, representation.id, number, representation.bandwidth, t);
+                        number++;
                         fragment.duration = du;
                         fragment.start = t;
                         t = t + du;
@@ -910,7 +956,8 @@ namespace GalnoTra{
         	{
                 base.Parse(reader);
                 duration = Convert.ToUInt64(reader[a_duration]);
-                startNumber = Convert.ToUInt32(reader[a_startNumber]);
+                // Numbering starts at 1 when startNumber is absent.
+                startNumber = reader[a_startNumber] == null ? 1 : Convert.ToUInt32(reader[a_startNumber]);
         	}
         };
 
@@ -1019,8 +1066,10 @@ namespace GalnoTra{
         	{
                 t = Convert.ToUInt64(reader[a_t]);
                 d = Convert.ToUInt64(reader[a_d]);
-                r = Convert.ToUInt32(reader[a_r]);
-                ++r;
+                // r is kept as the number of segments; r="-1" (repeat to the next S or the end)
+                // is kept as 0 and counted when the timeline is applied.
+                int repeat = Convert.ToInt32(reader[a_r]);
+                r = repeat < 0 ? 0 : (uint)repeat + 1;
         	}
         };
 

@@ -74,6 +74,9 @@ namespace GalnoTra {
             catch {
                 throw;
             }
+            if (media == null) {
+                return null;
+            }
 
             foreach (CommonMediaFormat.Stream stream in presentation.streams) {
                 if ((media.Equals("Video", StringComparison.OrdinalIgnoreCase) && stream.type == FourCC.vide) ||
@@ -123,7 +126,8 @@ namespace GalnoTra {
                     }
                 }
             }
-            // Null when no stream of that type has a fragment starting at that time.
+            // Null when the uri names no fragment or no stream of that type has a fragment
+            // starting at that time.
             return null;
         }
     }
