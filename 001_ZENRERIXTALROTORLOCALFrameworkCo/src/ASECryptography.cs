@@ -92,7 +92,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility
                         }
                         catch
                         {
-
+                            // A wrong salt or corrupt data fails the padding; nothing of it is
+                            // returned.
+                            return deryptStr;
                         }
 
                         byte[] resultBytes = memory.ToArray();
