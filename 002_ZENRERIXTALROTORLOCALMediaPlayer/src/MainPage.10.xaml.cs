@@ -85,6 +85,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
                         StreamReader sr = new StreamReader(webResp.GetResponseStream());
                         string str = sr.ReadToEnd();
+                        sr.Close();
+                        webResp.Close();
 
                         dynamic jsonObj = JsonValue.Parse(str);
                         string statelisr = string.Empty;

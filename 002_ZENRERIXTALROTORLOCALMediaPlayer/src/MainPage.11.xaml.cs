@@ -57,6 +57,11 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         {
                             this.listTimer.Stop();
                         }
+                        // A list the user opened with the button (flag cleared) stays open.
+                        if (!this.checklist)
+                        {
+                            return;
+                        }
                         if (DisplayManager.IsFullScreen || DisplayManager.WindowState == System.Windows.WindowState.Maximized)
                         {
                             Storyboard MediaListHidden = (Storyboard)base.Resources["sbHidden"];
@@ -138,8 +143,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             }
             else
             {
-                // An existing timer is restarted even with the flag cleared, and its tick does not
-                // check the flag. So it can still collapse the list.
+                // An existing timer is restarted even with the flag cleared, but its tick hides
+                // nothing until the flag is set again.
                 if (listTimer == null)
                 {
                     MediaLst.Visibility = Visibility.Visible;

@@ -343,8 +343,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     // OOB 다운로드 경로 폴더
                     path = string.Format(@"{0}\{1}\", Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "talrotor");
 
-                    // 화면 데이타 갱신
-                    GetFileDirectoryList(System.IO.Directory.EnumerateFiles(path));
+                    // 화면 데이타 갱신: a missing folder lists no files.
+                    GetFileDirectoryList(Directory.Exists(path) ? System.IO.Directory.EnumerateFiles(path) : Enumerable.Empty<string>());
                 }
 
                 // The box and tooltip show the folder that was actually listed.
@@ -431,6 +431,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     HttpWebResponse resp = (HttpWebResponse)r.EndGetResponse(AcyncResult);
                     StreamReader sr = new StreamReader(resp.GetResponseStream());
                     string resstring = sr.ReadToEnd();
+                    sr.Close();
+                    resp.Close();
 
                     // Expected shape: {"oob": {"version": "a.b.c.d", "updateurl": ...}}. A missing
                     // key throws and ends up in the catch below.

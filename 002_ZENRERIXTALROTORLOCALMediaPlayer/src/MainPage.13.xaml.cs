@@ -44,6 +44,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 }
                 catch (ListenFailedException)
                 {
+                    // The receiver that could not listen is released before the next name.
+                    mLocalMessageReceiver.Dispose();
                     continue;
                 }
 
@@ -302,14 +304,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 // 팝업메뉴에 의해서 바인딩된 다른 자동으로 리스트 아이템이 재활용 되면서 시각요소가 리셋되는 현상을 방지.
                 if (mPlayVodListItem != null && ClickItem != null)
                 {
-                    // GetVodListFileIndex returns the visibility name of the indicator image.
-                    // After SetHighlightVodListBoxItem that name is "Visible", so any container
-                    // whose indicator is visible matches here.
+                    // GetVodListFileIndex returns the index of the item the container shows.
                     string sIndex = GetVodListFileIndex(ClickItem);
                     if (sIndex == msPlayVodListIndex)
                     {
                         mPlayVodListItem = ClickItem;
-                        HighlightLocalFileListBoxItem(true, ClickItem);
+                        HighlightVodListBoxItem(true, ClickItem);
                         return;
                     }
                 }
@@ -402,25 +402,26 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 // A one-tick interval runs the scroll on a later dispatcher pass, after the newly
                 // shown button has taken part in layout. That lets ScrollToBottom reach the true
                 // end.
+                // The Tick handler is added once, when the timer is made.
                 if (TimerLiveBoxScroll == null)
                 {
                     TimerLiveBoxScroll = new DispatcherTimer();
                     TimerLiveBoxScroll.Interval = TimeSpan.FromTicks(1);
+                    TimerLiveBoxScroll.Tick += (s, e) =>
+                    {
+                        TimerLiveBoxScroll.Stop();
+                        ScrollViewer sv = LiveLstBox.GetScrollHost();
+                        if (sv != null)
+                        {
+                            sv.UpdateLayout();
+                            sv.ScrollToBottom();
+                        }
+                    };
                 }
                 else
                 {
                     TimerLiveBoxScroll.Stop();
                 }
-                TimerLiveBoxScroll.Tick += (s, e) =>
-                {
-                    TimerLiveBoxScroll.Stop();
-                    ScrollViewer sv = LiveLstBox.GetScrollHost();
-                    if (sv != null)
-                    {
-                        sv.UpdateLayout();
-                        sv.ScrollToBottom();
-                    }
-                };
 
                 TimerLiveBoxScroll.Start();
                 #endregion
@@ -492,21 +493,22 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
                     /*리스트 위치를 이전 위치로~~*/
                     mdOldVerticalOffset = LiveListBoxZoneStackPanel().VerticalOffset;
+                    // The Tick handler is added once, when the timer is made.
                     if (TimerChangeDisplayStatusLiveBoxScroll == null)
                     {
                         TimerChangeDisplayStatusLiveBoxScroll = new DispatcherTimer();
                         TimerChangeDisplayStatusLiveBoxScroll.Interval = TimeSpan.FromTicks(1);
+                        TimerChangeDisplayStatusLiveBoxScroll.Tick += (s, e) =>
+                        {
+                            TimerChangeDisplayStatusLiveBoxScroll.Stop();
+
+                            LiveListBoxZoneStackPanel().SetVerticalOffset(mdOldVerticalOffset);
+                        };
                     }
                     else
                     {
                         TimerChangeDisplayStatusLiveBoxScroll.Stop();
                     }
-                    TimerChangeDisplayStatusLiveBoxScroll.Tick += (s, e) =>
-                    {
-                        TimerChangeDisplayStatusLiveBoxScroll.Stop();
-
-                        LiveListBoxZoneStackPanel().SetVerticalOffset(mdOldVerticalOffset);
-                    };
 
                     TimerChangeDisplayStatusLiveBoxScroll.Start();
                 }
@@ -554,17 +556,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 bd_Volume.Visibility = Visibility.Collapsed;
             }
         }
+        /// <summary>
+        /// The index in the live list of the item the container shows, or "-1" for a container
+        /// of another list.
+        /// </summary>
         private string GetVodListFileIndex(ListBoxItem PlaylstItem)
         {
             if (PlaylstItem == null)
                 return "";
 
-            Image visibleImage = Utils.FindVisualDescendantByName(PlaylstItem, "visibleImage") as Image;
-            if (visibleImage != null)
-            {
-                return visibleImage.Visibility.ToString();
-            }
-            return "";
+            return LiveLstBox.ItemContainerGenerator.IndexFromContainer(PlaylstItem).ToString();
         }
 
         private void sliderVolume_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -100,6 +100,10 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         public int mnPageSizePackageInContentList = 20;
         private bool IsActivate = false;
         private bool mbLastListBoxHide = false;
+        // The list's width when it was last hidden; a collapsed list reads as zero wide.
+        private double mdListBoxWidth = 0;
+        // The timer of the newest explorer notice, which hides it two seconds later.
+        private DispatcherTimer mExploreTimer = null;
         private ListBoxItem mPlayLocalFileListItem = null;
         private ListBoxItem mLocalFileRClickItem = null;
         private string msPlayLocalFileName = "";

@@ -237,7 +237,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     MessageBox.Show(pErrorAlerMsg);
                     break;
 
-                case "6208":
+                case "6043":
                     pErrorAlerMsg = "(에러코드 : 6043)\n DRM 초기화에 실패하였습니다.\n Silverlight를 제거하고 다시 설치하시면 됩니다.\n 문제가 지속될 경우 자세한 문의는 고객센터로 연락바랍니다.\n\n 플레이어 고객센터 : 1600-0000";
                     MessageBox.Show(pErrorAlerMsg);
                     break;
@@ -421,8 +421,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         /// </summary>
         private void OnFileRead(string sOpenFile)
         {
-            // Blank or whitespace-only paths are ignored. Any exception from file access below is
-            // swallowed, so a bad drop does nothing.
+            // Blank or whitespace-only paths are ignored. A file that cannot be opened is reported
+            // as a file error.
             if (!string.IsNullOrEmpty(sOpenFile.Trim()) && sOpenFile.Trim().Length > 0 && (sOpenFile.Trim() != ""))
             {
                 try
@@ -450,6 +450,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 catch (Exception ex)
                 {
                     ex.ToString();
+                    MBox.Show("", "파일 오류로 재생할 수 없습니다.", MBox.Buttons.OK, MBox.Icons.Error);
                 }
             }
         }
@@ -508,6 +509,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             PlayerSetSource(fileStream);
 
             SmoothPlayer.AutoPlay = true;
+            // Every open runs this again, so the handler is taken off before it is added.
+            SmoothPlayer.MediaOpened -= new RoutedEventHandler(SmoothPlayer_MediaOpened);
             SmoothPlayer.MediaOpened += new RoutedEventHandler(SmoothPlayer_MediaOpened);
         }
         
@@ -571,10 +574,11 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 var stream = fi.OpenRead();
                 StreamReader read = new StreamReader(stream, System.Text.Encoding.UTF8);
                 var lines = read.ReadToEnd();
+                read.Close();
                 // The key file holds "|"-separated fields: the media code first, then the DRM key.
-                // Empty fields are dropped, so "A||B" still yields A and B. Fewer than two fields
-                // throws here, and the catch below ends the method without a message.
-                string[] keyData = lines.Split(new string[] { "|" }, System.StringSplitOptions.RemoveEmptyEntries);
+                // Empty fields are kept, so "A||B" yields an empty key. Fewer than two fields
+                // throws here, and the catch below reports a file error.
+                string[] keyData = lines.Split(new string[] { "|" }, System.StringSplitOptions.None);
                 Dictionary<string, string> keyInfo = legacy.SetCommonParameter();
                 pMediaCode = keyData[0].ToString();
                 keyInfo.Add("mediaCode", keyData[0].ToString());
@@ -628,6 +632,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             catch (Exception ex)
             {
                 ex.ToString();
+                MBox.Show("", "파일 오류로 재생할 수 없습니다.", MBox.Buttons.OK, MBox.Icons.Error);
             }
         }
         #endregion

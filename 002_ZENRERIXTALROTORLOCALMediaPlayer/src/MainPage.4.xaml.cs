@@ -142,7 +142,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             }
             catch (Exception ex)
             {
-
+                MBox.Show("", "로그인에러:" + ex.Message, MBox.Buttons.OK, MBox.Icons.Error, null);
             }
         }
         private void btnlogOut_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -155,7 +155,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             // closeButton false means the logout was confirmed rather than dismissed.
             LogOutPage lp = (LogOutPage)sender; if (lp.closeButton == false)
             {
-                OnLogOut(); if (SmoothPlayer.CurrentState == SmoothStreamingMediaElementState.Playing)
+                OnLogOut();
+                // The browser's token cookies and the playing item's index go only once the
+                // logout is confirmed.
+                CookieHelpers.ClearCookie();
+                msPlayLocalFileListIndex = null;
+                if (SmoothPlayer.CurrentState == SmoothStreamingMediaElementState.Playing)
                 {
                     // Playback is reset only when the list has entries but none of them is
                     // selected as a MediaList.
@@ -288,9 +293,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         private void btnlogOut_Click(object sender, RoutedEventArgs e)
         {
             ModalDialogController.Launch<LogOutPage>(new LogOutPage(), OnLogOutPage_Closed, DialogStyle.Modal);
-            // These run in this handler no matter how the logout dialog is later closed.
-            CookieHelpers.ClearCookie();
-            msPlayLocalFileListIndex = null;
         }
         private void btnVolume_Click(object sender, RoutedEventArgs e)
         {
@@ -452,6 +454,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             string duraionTime = String.Format("{0:00}:{1:00}:{2:00}", _duration.Hours, _duration.Minutes, _duration.Seconds);
             tbTotalTime.Text = duraionTime;
 
+            // Every open runs this again, so the handler is taken off before it is added.
+            SmoothPlayer.DownloadProgressChanged -= new RoutedEventHandler(SmoothPlayer_DownloadProgressChanged);
             SmoothPlayer.DownloadProgressChanged += new RoutedEventHandler(SmoothPlayer_DownloadProgressChanged);
             // Grows the page by the gap between the video's natural size and the player's inner
             // area, which is its actual size minus its borders. For example, a natural width of
@@ -661,16 +665,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 if (LiveLstBox.Items.Count - 1 == LiveLstBox.SelectedIndex)
                     return;
                 else
-                    LiveLstBox.SelectedItem = LiveLstBox.Items[LstBox.SelectedIndex + 1];
+                    LiveLstBox.SelectedItem = LiveLstBox.Items[LiveLstBox.SelectedIndex + 1];
             }
         }
         private void SmoothPlayer_MarkerReached(object sender, TimelineMarkerRoutedEventArgs e)
         {
             TimelineMarker marker = e.Marker;
             OnMarkerReached(marker);
-            // An ordinal case-insensitive comparison. "Marker" in any case, and any type that
-            // sorts before it, takes this branch.
-            if (String.Compare(marker.Type, "marker", StringComparison.OrdinalIgnoreCase) <= 0)
+            // An ordinal case-insensitive comparison: only "marker", in any case, takes this
+            // branch.
+            if (String.Compare(marker.Type, "marker", StringComparison.OrdinalIgnoreCase) == 0)
             {
                 Marker m;
                 // When no marker is stored at this time, m stays null and the active marker keeps

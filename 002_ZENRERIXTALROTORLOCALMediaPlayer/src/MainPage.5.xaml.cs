@@ -166,8 +166,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     ucExplorePlaying.Text = "";
 
                     double width = this.ActualWidth;
-                    // The file name gets the page width minus 530 pixels.
-                    ucExploreFile.Width = width - 530;
+                    // The file name gets the page width minus 530 pixels, and no less than zero.
+                    ucExploreFile.Width = Math.Max(0, width - 530);
 
                     ucExploreFile.Visibility = System.Windows.Visibility.Visible;
                     ucExploreFile.Text = writeString;
@@ -193,6 +193,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 DispatcherTimer ss = (DispatcherTimer)s1;
                 ss.Stop();
             });
+            // Only the newest notice's timer runs, so an earlier one cannot hide it early.
+            if (mExploreTimer != null)
+            {
+                mExploreTimer.Stop();
+            }
+            mExploreTimer = timer;
             timer.Start();
 
             // Resetting playstate means a seek notice from SetCurrentTime appears on one refresh

@@ -38,7 +38,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         private void OnDrmPlayerCallBack(IAsyncResult AcyncCallback, string mediaCd, string noCache, string MediaSourceUri, int licServerOrder = 0, object test = null)
         {
             // Every failure in this callback, including a missing JSON key or a bad cast, lands in
-            // the outer catch and is shown as a network problem.
+            // the outer catch; only a failed request is shown as a network problem.
             try
             {
                 var llc = (HttpWebRequest)AcyncCallback.AsyncState;
@@ -47,6 +47,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 var response = (HttpWebResponse)llc.EndGetResponse(AcyncCallback);
                 var streamReader = new StreamReader(response.GetResponseStream());
                 dynamic drmJsonCd = JsonValue.Parse(streamReader.ReadToEnd());
+                streamReader.Close();
+                response.Close();
                 JsonValue drmStreamList = drmJsonCd["body"]["stream"];        //drm_stream_list
                 // The code is kept as a JSON value, so the success test relies on its conversion
                 // to a string.
@@ -136,6 +138,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                             SmoothPlayer.LicenseAcquirer.LicenseServerUriOverride = new Uri(s);
                             SmoothPlayer.LicenseAcquirer.ChallengeCustomData = k;
                             SmoothPlayer.SmoothStreamingSource = MediaUri;
+                            SmoothPlayer.MediaOpened -= SmoothPlayer_MediaOpened;
                             SmoothPlayer.MediaOpened += SmoothPlayer_MediaOpened;
 
                             SetHighlightLocalFileListBoxItem(Utils.FindVisualAncestorByType(test as FrameworkElement, typeof(ListBoxItem)) as ListBoxItem);
@@ -143,13 +146,17 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         }
                         catch (Exception exception)
                         {
-                            // Only a malformed-file failure is reported, and it also stops
-                            // playback.
+                            // A malformed file is reported as a file error and any other failure
+                            // with its own message; both stop playback.
                             if (exception.Message.ToString().Equals("Malformed file format."))
                             {
                                 ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("", "파일 오류로 재생할 수 없습니다.", MBox.Buttons.OK, MBox.Icons.Error);
-                                OnStop();
                             }
+                            else
+                            {
+                                ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("", exception.Message, MBox.Buttons.OK, MBox.Icons.Error);
+                            }
+                            OnStop();
                         }
                     });
                     
@@ -178,7 +185,14 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             {
                 this.Dispatcher.BeginInvoke(delegate()
                 {
-                    ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("", "네트워크 연결이 원활하지 않아 \n DRM 콘텐츠를 재생할 수 없습니다.", MBox.Buttons.OK, MBox.Icons.Error);
+                    if (e is WebException)
+                    {
+                        ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("", "네트워크 연결이 원활하지 않아 \n DRM 콘텐츠를 재생할 수 없습니다.", MBox.Buttons.OK, MBox.Icons.Error);
+                    }
+                    else
+                    {
+                        ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI.MBox.Show("", "파일 오류로 재생할 수 없습니다.\n" + e.Message, MBox.Buttons.OK, MBox.Icons.Error);
+                    }
                 });
             }
         } 

@@ -108,7 +108,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 // Simple markers show a simple up arrow on the time slider
 
 
-                if (string.Compare(m.Type, "marker", StringComparison.InvariantCultureIgnoreCase) >= 0)
+                if (string.Compare(m.Type, "marker", StringComparison.InvariantCultureIgnoreCase) == 0)
                 {
                     UI.Marker marker = new UI.Marker();
                     {
@@ -249,17 +249,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             if (File.Exists(txtFile))
             {
                 // Any failure while reading or parsing the sidecar leaves this file out of the
-                // list, with no message.
+                // list, with a message naming it.
                 try
                 {
                     FileInfo fInfo = new FileInfo(txtFile);
                     FileStream fStream = fInfo.OpenRead();
                     StreamReader stStream = new StreamReader(fStream, Encoding.UTF8);
                     String txt = stStream.ReadToEnd();
-                    // Fields are separated by "|" and empty entries are dropped, so
-                    // "C||20301231235959" yields only two fields and the expiry lands in the key
-                    // slot.
-                    String[] txtCode = txt.Split(new String[] { "|", "|" }, StringSplitOptions.RemoveEmptyEntries);
+                    // Fields are separated by "|" and empty entries are kept, so
+                    // "C||20301231235959" yields an empty key and the expiry in its own slot.
+                    String[] txtCode = txt.Split(new String[] { "|", "|" }, StringSplitOptions.None);
                     string f_code = String.Empty;
                     string f_key = String.Empty;
                     string f_exp = String.Empty;
@@ -313,7 +312,11 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     stStream.Close();
                     fStream.Close();
                 }
-                catch (Exception) { }
+                catch (Exception)
+                {
+                    // A sidecar that cannot be read leaves the file out of the list, and says so.
+                    MBox.Show("", string.Format("{0}\n파일 정보를 읽을 수 없습니다.", sFile), MBox.Buttons.OK, MBox.Icons.Error);
+                }
             }
             else
             {
@@ -325,11 +328,11 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     f_exp_date = "";
 
                     // The title is the name up to the first dot, so "a.b.ismv" gives "a".
-                    // FileIndex is not set here and keeps its default.
                     string f_file = sFile.Split(new String[] { "." }, StringSplitOptions.RemoveEmptyEntries)[0];
 
                     mediaPlayListCollection.Add(new MediaList()
                     {
+                        FileIndex = nIndex,
                         FileName = sFile,
                         FilePath = sDirectory,
                         DrmKey = f_key,
@@ -431,9 +434,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 FileInfo fInfo = new FileInfo(fullPath);
                 string dir = fInfo.DirectoryName;
 
-                // Assigning Archive alone replaces every other attribute flag, including ReadOnly.
-                fInfo.Attributes = FileAttributes.Archive;
-
                 // Only the file name is compared, so a same-named file in another folder is
                 // refused as well.
                 if (msPlayLocalFileName == (LstBox.SelectedItem as MediaList).FileName)
@@ -449,6 +449,10 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
                 try
                 {
+                    // Assigning Archive alone replaces every other attribute flag, including
+                    // ReadOnly. It is done only for a file that may be deleted, and a missing file
+                    // fails here.
+                    fInfo.Attributes = FileAttributes.Archive;
                     fInfo.Delete();
                 }
                 catch (Exception)
@@ -462,16 +466,23 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     return;
                 }
 
-                // Sidecar .txt and .key files are removed only after the media file itself was
-                // deleted.
+                // Sidecar .txt and .key files beside the media file are removed only after the
+                // media file itself was deleted; files in subfolders are not its sidecars. One that
+                // cannot be deleted is left, and the entry of the deleted file still goes.
                 DirectoryInfo directory = new DirectoryInfo(dir);
                 foreach (FileInfo fileInfo in directory.EnumerateFiles(
-                fInfo.Name.ToString().Replace(fInfo.Extension, "") + ".*", SearchOption.AllDirectories))
+                fInfo.Name.ToString().Replace(fInfo.Extension, "") + ".*", SearchOption.TopDirectoryOnly))
                 {
                     if (fileInfo.Extension == ".txt" || fileInfo.Extension == ".key")
                     {
-                        FileInfo delfileInfo = new FileInfo(fileInfo.FullName);
-                        delfileInfo.Delete();
+                        try
+                        {
+                            FileInfo delfileInfo = new FileInfo(fileInfo.FullName);
+                            delfileInfo.Delete();
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 }
 

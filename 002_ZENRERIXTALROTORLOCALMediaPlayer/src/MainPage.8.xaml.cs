@@ -37,6 +37,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(AcyncResult);
                 StreamReader reader = new StreamReader(response.GetResponseStream());
                 string data = reader.ReadToEnd();
+                reader.Close();
+                response.Close();
 
                 dynamic list = JsonObject.Parse(data);
 
@@ -176,9 +178,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                                 }
                             }
                         }
-                        // Example: page 2 of size 20 gives 40. A total of 45, or exactly 40, adds
-                        // a "more" row, while 39 does not.
-                        if (total_count >= purchaseNo * pageSize)
+                        // Example: page 2 of size 20 gives 40. A total of 45 adds a "more" row,
+                        // while exactly 40, all shown, does not.
+                        if (total_count > purchaseNo * pageSize)
                         {
                             mbContinueUCMore = true;
                             // The placeholder has zero height and carries only the More flag.

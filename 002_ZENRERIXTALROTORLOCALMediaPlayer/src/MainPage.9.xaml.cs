@@ -44,6 +44,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 				    HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar);
 				    StreamReader reader = new StreamReader(response.GetResponseStream());
 				    string responseString = reader.ReadToEnd();
+				    reader.Close();
+				    response.Close();
 
 				    //JSON형식으로 데이터추출
 				    dynamic list = JsonValue.Parse(responseString);

@@ -42,6 +42,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar);
                 StreamReader responseReader = new StreamReader(response.GetResponseStream());
                 String responseString = responseReader.ReadToEnd();
+                responseReader.Close();
+                response.Close();
 
                 dynamic objResponse = JsonValue.Parse(responseString);
                 string strResult = string.Empty;
@@ -457,22 +459,23 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
             if (bListBoxHide)
             {
+                mdListBoxWidth = MediaLst.ActualWidth;
                 var margin = btnBasicContentsIcon.Margin;
-                margin.Right -= MediaLst.ActualWidth;
+                margin.Right -= mdListBoxWidth;
                 btnBasicContentsIcon.Margin = margin;
                 MediaLst.Visibility = Visibility.Collapsed;
                 // A zero-width column 1 lets the player take the list's space. Showing the list
-                // restores the column to the list's ActualWidth.
+                // restores the column to the width the list had when it was hidden.
                 this.LayoutRoot.ColumnDefinitions[1].Width = new GridLength(0, GridUnitType.Pixel);
 
             }
             else
             {
                 var margin = btnBasicContentsIcon.Margin;
-                margin.Right += MediaLst.ActualWidth;
+                margin.Right += mdListBoxWidth;
                 btnBasicContentsIcon.Margin = margin;
                 MediaLst.Visibility = Visibility.Visible;
-                this.LayoutRoot.ColumnDefinitions[1].Width = new GridLength(MediaLst.ActualWidth, GridUnitType.Pixel);
+                this.LayoutRoot.ColumnDefinitions[1].Width = new GridLength(mdListBoxWidth, GridUnitType.Pixel);
             }
         }
 

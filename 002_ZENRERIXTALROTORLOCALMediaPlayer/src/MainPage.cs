@@ -246,6 +246,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar);
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string result = sr.ReadToEnd();
+                sr.Close();
+                response.Close();
 
                 dynamic json = JsonValue.Parse(result);
                 string status = string.Empty;
@@ -385,9 +387,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 }
                 else
                 {
-                    // Under 5 s, this branch only resets the timeline slider and time text to
-                    // zero.
-                    SmoothPlayer.Position = SmoothPlayer.Position.Add(new TimeSpan(0, 0, 0));
+                    // Under 5 s, playback goes back to the start, with the timeline slider and time
+                    // text at zero.
+                    SmoothPlayer.Position = new TimeSpan(0, 0, 0);
                     sliderTimeline.Value = 0;
                     tbCurrentTime.Text = "00:00:00";
                     if (SetTag != 0)
@@ -658,7 +660,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         }
                         catch (Exception ex)
                         {
-                            MessageBox.Show(ex.Message.ToString());
+                            // This callback runs off the UI thread.
+                            Deployment.Current.Dispatcher.BeginInvoke(() => MessageBox.Show(ex.Message.ToString()));
                         }
                     }), request);
                 }

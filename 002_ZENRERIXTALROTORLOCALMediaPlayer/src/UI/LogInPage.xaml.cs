@@ -36,6 +36,10 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
         [DllImport("wininet.dll", SetLastError = true)]
         static extern bool InternetSetOption(IntPtr hInternet, int dwOption, IntPtr lpBuffer, int lpdwBufferLength);
 
+        // The option value is passed by reference, as the DWORD buffer the option expects.
+        [DllImport("wininet.dll", SetLastError = true)]
+        static extern bool InternetSetOption(IntPtr hInternet, int dwOption, ref int lpBuffer, int lpdwBufferLength);
+
         [DllImport("wininet.dll", SetLastError = true)]
         private static extern bool InternetSetPerSiteCookieDecision(string pchHostName, UInt32 dwdicision);
 
@@ -155,6 +159,15 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
         }
 
         /// <summary>
+        /// Only an absolute http or https address from the login pages is opened in the shell.
+        /// </summary>
+        private static bool IsWebAddress(string url)
+        {
+            Uri address;
+            return Uri.TryCreate(url, UriKind.Absolute, out address) && (address.Scheme == "http" || address.Scheme == "https");
+        }
+
+        /// <summary>
         /// 페이스북 로그인 버튼 클릭시
         /// 1. 네트웍 상태 체크
         /// </summary>
@@ -178,7 +191,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
 
             // 기존 세션 쿠키 삭제.
             InternetSetOption(IntPtr.Zero, INTERNET_OPTION_END_BROWSER_SESSION, IntPtr.Zero, 0); //세션쿠키 삭제            
-            InternetSetOption(IntPtr.Zero, 81, new IntPtr(2), 0);// 내부에 입력되어 있는 쿠키 값을 무시하도록 설정.           
+            int suppressOption = 2;
+            InternetSetOption(IntPtr.Zero, 81, ref suppressOption, sizeof(int));// 내부에 입력되어 있는 쿠키 값을 무시하도록 설정.           
             InternetSetPerSiteCookieDecision("facebook.com", 5); // 브라우저와 상관없는 제어. (쿠키 허용 도메인 제한)            
             InternetSetPerSiteCookieDecision("facebook.com", 1); //  브라우저에서 제어. (쿠키에 대한 권한 획득)    
 
@@ -248,7 +262,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                                 if (sErrCode.Equals("01"))
                                 {
                                     MessageBoxResult result = System.Windows.MessageBox.Show("서비스 연동 가입이 필요합니다.\n웹브라우저에서 연동 작업을 진행하시겠습니까?", "알림", MessageBoxButton.OKCancel);
-                                    if (result == MessageBoxResult.OK)
+                                    if (result == MessageBoxResult.OK && IsWebAddress(extURL))
                                     {
                                         dynamic shellApp = AutomationFactory.CreateObject("Shell.Application");
                                         shellApp.ShellExecute(extURL);
@@ -257,7 +271,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                                 else if (sErrCode.Equals("02"))
                                 {
                                     MessageBoxResult result = System.Windows.MessageBox.Show("이미 서비스 가입이 되어있습니다..\n웹브라우저에서 확인하시겠습니까?", "알림", MessageBoxButton.OKCancel);
-                                    if (result == MessageBoxResult.OK)
+                                    if (result == MessageBoxResult.OK && IsWebAddress(extURL))
                                     {
                                         dynamic shellApp = AutomationFactory.CreateObject("Shell.Application");
                                         shellApp.ShellExecute(extURL);
@@ -360,7 +374,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
 
             // 기존 세션 쿠키 삭제.
             InternetSetOption(IntPtr.Zero, INTERNET_OPTION_END_BROWSER_SESSION, IntPtr.Zero, 0); //세션쿠키 삭제            
-            InternetSetOption(IntPtr.Zero, 81, new IntPtr(2), 0);// 내부에 입력되어 있는 쿠키 값을 무시하도록 설정.           
+            int suppressOption = 2;
+            InternetSetOption(IntPtr.Zero, 81, ref suppressOption, sizeof(int));// 내부에 입력되어 있는 쿠키 값을 무시하도록 설정.           
             InternetSetPerSiteCookieDecision("twitter.com", 5); // 브라우저와 상관없는 제어. (쿠키 허용 도메인 제한)            
             InternetSetPerSiteCookieDecision("twitter.com", 1); //  브라우저에서 제어. (쿠키에 대한 권한 획득)                        
 
@@ -431,8 +446,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                                             string value = nvc[i].Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries)[1].ToString();
                                             string extURL = HttpUtility.UrlDecode(value);
                                             
-                                            dynamic shellApp = AutomationFactory.CreateObject("Shell.Application");
-                                            shellApp.ShellExecute(extURL);
+                                            // As for 01 and 02, a web address is opened only when the user agrees.
+                                            if (IsWebAddress(extURL) && System.Windows.MessageBox.Show("웹브라우저에서 페이지를 여시겠습니까?", "알림", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                                            {
+                                                dynamic shellApp = AutomationFactory.CreateObject("Shell.Application");
+                                                shellApp.ShellExecute(extURL);
+                                            }
 
                                             ModalDialogController.Close<LogInPage>(this, new ModalDialogEventArgs(-1));
                                         return;
@@ -449,7 +468,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                                     if (sErrCode.Equals("01")) //가입이 필요한경우
                                     {
                                         MessageBoxResult result = System.Windows.MessageBox.Show("서비스 연동 가입이 필요합니다.\n웹브라우저에서 연동 작업을 진행하시겠습니까?","알림", MessageBoxButton.OKCancel);
-                                        if (result == MessageBoxResult.OK)
+                                        if (result == MessageBoxResult.OK && IsWebAddress(extURL))
                                         {
                                             dynamic shellApp = AutomationFactory.CreateObject("Shell.Application");
                                             shellApp.ShellExecute(extURL);
@@ -459,7 +478,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                                     {
 
                                         MessageBoxResult result = System.Windows.MessageBox.Show("이미 서비스 가입이 되어있습니다..\n웹브라우저에서 확인하시겠습니까?","알림", MessageBoxButton.OKCancel);
-                                        if (result == MessageBoxResult.OK)
+                                        if (result == MessageBoxResult.OK && IsWebAddress(extURL))
                                         {
                                             dynamic shellApp = AutomationFactory.CreateObject("Shell.Application");
                                             shellApp.ShellExecute(extURL);
@@ -585,7 +604,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                         }
                         catch (Exception err)
                         {
-                            System.Windows.MessageBox.Show(err.Message.ToString());
+                            // This callback runs off the UI thread.
+                            Dispatcher.BeginInvoke(() => System.Windows.MessageBox.Show(err.Message.ToString()));
                         }
                     }, request);
                 }
@@ -611,12 +631,11 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                 // Read the response into a Stream object.
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseString = sr.ReadToEnd();
+                sr.Close();
+                response.Close();
                 
                 dynamic dyVal = JsonValue.Parse(responseString);
                 string returnCode = string.Empty;
-
-                sr.Close();
-                response.Close();
 
                 foreach (KeyValuePair<string,JsonValue> temp in dyVal["header"] )
                 {
@@ -720,9 +739,13 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                 }
                
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Dispatcher.BeginInvoke(() =>
+                {
+                    MBox.Show("", "로그인에러:" + ex.Message, MBox.Buttons.OK,
+                         MBox.Icons.Error, null);
+                });
             }
             Parameters = null;
         }
