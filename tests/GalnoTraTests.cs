@@ -14,7 +14,8 @@ using Xunit;
 //   -t 2 -c:v libx264 -g 5 -c:a aac -ac 1 -f ismv; its tfra boxes give video times 0 and 10000000
 //   (moofs at 1282 and 3914) and audio times 0 and 6400000 (moofs at 2851 and 4820).
 // data/dash: the init and media segments of ffmpeg -f dash -seg_duration 1 -use_timeline 1 of the
-//   same video, with clip.mpd shortened by hand.
+//   same video, with clip.mpd shortened by hand; single.mp4 is init-0.m4s, a sidx of both segments
+//   and each segment's moof and mdat, at 899 and 2452.
 public class GalnoTraTests
 {
     static string Data(string name)
@@ -156,7 +157,7 @@ public class GalnoTraTests
         string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         Directory.CreateDirectory(dir);
         try {
-            foreach (string name in new[] { "init-0.m4s", "chunk-0-0.m4s", "chunk-0-10240.m4s" }) {
+            foreach (string name in new[] { "init-0.m4s", "chunk-0-0.m4s", "chunk-0-10240.m4s", "single.mp4" }) {
                 File.Copy(Data("dash/" + name), Path.Combine(dir, name));
             }
             // The same two segments under their $Number$ names.
@@ -180,6 +181,17 @@ public class GalnoTraTests
                 .Element("StreamIndex").Element("QualityLevel");
             Assert.Equal("8000", (string)level.Attribute("Bitrate"));
             Assert.NotNull(level.Attribute("CodecPrivateData"));
+
+            // One file, read as a SegmentList's byte ranges or through a SegmentBase's sidx, serves
+            // each segment up to its own end.
+            foreach (string segments in new[] {
+                "<SegmentList timescale=\"10240\" duration=\"10240\"><Initialization range=\"0-834\"/>"
+                    + "<SegmentURL mediaRange=\"899-2451\"/><SegmentURL mediaRange=\"2452-3341\"/></SegmentList>",
+                "<SegmentBase indexRange=\"835-898\"><Initialization range=\"0-834\"/></SegmentBase>" }) {
+                DashConverter converter = DashIn(dir, "single.mpd", Period("<BaseURL>single.mp4</BaseURL>" + segments));
+                AssertDashServed(converter);
+                Assert.Equal(Slice(Data("dash/single.mp4"), 899, 2452), ReadAll(converter.GetFragment("QualityLevels(8000)/Fragments(video=0)")));
+            }
 
             // Each period's adaptation set is one stream.
             Assert.Equal(2, XElement.Parse(DashIn(dir, "periods.mpd", numbered, numbered).GetManifest()).Elements("StreamIndex").Count());

@@ -826,11 +826,11 @@ namespace GalnoTra
             public bool containsRAP;
             public uint RAPDeltaTime;
         }
-        private List<Reference> references = new List<Reference>();
+        public List<Reference> references = new List<Reference>();
         private uint referenceId;
         private uint timescale;
-        private ulong earliestPresentationTime;
-        private ulong firstOffset;
+        public ulong earliestPresentationTime;
+        public ulong firstOffset;
         private ushort referenceCount;
 
         public override void ParseProperties(Stream stream)

@@ -93,10 +93,17 @@ namespace GalnoTra
                                     try {
                                         UInt64 offset = 0;
                                         UInt64 size = (UInt64)ifs.Length;
+                                        // A fragment with a byte range "first-last" is only
+                                        // that part of its file.
+                                        if (f.range != null) {
+                                            string[] range = f.range.Split('-');
+                                            offset = Convert.ToUInt64(range[0]);
+                                            size = Convert.ToUInt64(range[1]) + 1;
+                                        }
                                         // Leading top-level boxes are skipped up to the first
-                                        // moof, and everything from there to end of file is
-                                        // returned. With no moof, offset ends at or past the end
-                                        // and the result is empty.
+                                        // moof, and everything from there to the end of the
+                                        // range or file is returned. With no moof, offset ends
+                                        // at or past the end and the result is empty.
                                         while (offset < size) {                                            
                                             UInt64 rsize = 0;
                                             UInt32 rtype = 0;
@@ -113,7 +120,9 @@ namespace GalnoTra
                                             offset = offset + rsize;
                                         }                                        
                                         ifs.Seek((long)offset, SeekOrigin.Begin);
-                                        return TalreDex.ReadToMemory(ifs);
+                                        MemoryStream rest = TalreDex.ReadToMemory(ifs);
+                                        rest.SetLength(Math.Min(rest.Length, offset < size ? (long)(size - offset) : 0));
+                                        return rest;
                                     }
                                     catch {
                                         throw;

@@ -490,11 +490,15 @@ namespace GalnoTra{
                         if (aset.segmentList != null && rpst.segmentList == null) { rpst.segmentList = aset.segmentList; }
 
                         // Without a template, the timescale, duration and initialization are the
-                        // SegmentList's.
-                        MultipleSegmentBaseInformation segments = (MultipleSegmentBaseInformation)rpst.segmentTemplate ?? rpst.segmentList;
+                        // SegmentList's, and without either, the SegmentBase's.
+                        SegmentBase segments = (SegmentBase)rpst.segmentTemplate ?? (SegmentBase)rpst.segmentList ?? rpst.segmentBase;
+                        MultipleSegmentBaseInformation multiple = segments as MultipleSegmentBaseInformation;
+                        // A representation in one file names it in its BaseURL; an initialization or
+                        // segment given only as a byte range is read from that file.
+                        string media = rpst.baseURLs.Count == 0 ? null : String.Format("{0}{1}", baseUrl, rpst.baseURLs[0].baseUrl);
 
-                        string init = null;
-                        if (segments.initialization != null)
+                        string init = media;
+                        if (segments.initialization != null && segments.initialization.sourceURL != null)
                         {
                             init = String.Format("{0}{1}", baseUrl, segments.initialization.sourceURL);
                         }
@@ -509,7 +513,8 @@ namespace GalnoTra{
                         var init_parser = new BoxParser();
                         try
                         {
-                            init_parser.Parse(init_stream, 0, (ulong)init_stream.Length, 0);
+                            // A whole file is read up to its first moof, which its sidx precedes.
+                            init_parser.Parse(init_stream, 0, (ulong)init_stream.Length, FourCC.moof);
                         }
                         finally
                         {
@@ -517,13 +522,32 @@ namespace GalnoTra{
                         }
                         init_parser.Apply(rpst.presentation);
 
+                        if (multiple == null)
+                        {
+                            // The sidx lists the file's segments, back to back from its firstOffset on.
+                            SidxBox sidx = (SidxBox)init_parser.Find(FourCC.sidx);
+                            UInt64 offset = sidx.offset + sidx.size + sidx.firstOffset;
+                            UInt64 start = sidx.earliestPresentationTime;
+                            foreach (var reference in sidx.references)
+                            {
+                                var fragment = new CommonMediaFormat.Fragment();
+                                fragment.uri = media;
+                                fragment.range = String.Format("{0}-{1}", offset, offset + reference.referenceSize - 1);
+                                fragment.start = start;
+                                fragment.duration = reference.subsegmentDuration;
+                                rpst.presentation.streams[0].representations[0].fragments.Add(fragment);
+                                offset += reference.referenceSize;
+                                start += reference.subsegmentDuration;
+                            }
+                        }
+
                         if (segments.timescale == 0)
                         {
                             segments.timescale = (uint)rpst.presentation.streams[0].timescale;
                         }
-                        else if ((segments.duration == 0) && (rpst.presentation.streams[0].duration != 0) && (rpst.presentation.streams[0].timescale != 0))
+                        else if (multiple != null && (multiple.duration == 0) && (rpst.presentation.streams[0].duration != 0) && (rpst.presentation.streams[0].timescale != 0))
                         {
-                            segments.duration = rpst.presentation.streams[0].duration * segments.timescale / rpst.presentation.streams[0].timescale;
+                            multiple.duration = rpst.presentation.streams[0].duration * segments.timescale / rpst.presentation.streams[0].timescale;
                         }
 
                         if (aset.contentProtections.Count == 0 && rpst.contentProtections.Count != 0)
@@ -645,16 +669,18 @@ namespace GalnoTra{
                 }
             }
 
-            MultipleSegmentBaseInformation segments = (MultipleSegmentBaseInformation)adaptationSet.representations[0].segmentTemplate ?? adaptationSet.representations[0].segmentList;
+            var first = adaptationSet.representations[0];
+            SegmentBase segments = (SegmentBase)first.segmentTemplate ?? (SegmentBase)first.segmentList ?? first.segmentBase;
+            MultipleSegmentBaseInformation multiple = segments as MultipleSegmentBaseInformation;
             stream.timescale = segments.timescale;
 
-            if (segments.duration == 0)
+            if (multiple == null || multiple.duration == 0)
             {
                 stream.duration = mediaPresentationDuration * stream.timescale / 1000000;
             }
             else
             {
-                stream.duration = segments.duration;
+                stream.duration = multiple.duration;
             }
 
             foreach (var rpst in adaptationSet.representations)
@@ -676,9 +702,10 @@ namespace GalnoTra{
                 UInt64 t = 0;
                 foreach (var url in representation.segmentList.segmentURLs)
                 {
-                    var uri = url.media;
+                    var uri = url.media ?? representation.baseURLs[0].baseUrl;
                     var fragment = new CommonMediaFormat.Fragment();
                     fragment.uri = String.Format("{0}{1}", baseUrl, uri);
+                    fragment.range = url.mediaRange;
                     fragment.duration = representation.segmentList.duration;
                     fragment.start = t;
                     t = t + fragment.duration;
@@ -721,6 +748,11 @@ namespace GalnoTra{
                         representation2.fragments.Add(fragment);
                     }
                 }
+            }
+            else if (representation.segmentTemplate == null)
+            {
+                // A SegmentBase representation's segments were read from its file's sidx.
+                representation2.fragments.AddRange(representation.presentation.streams[0].representations[0].fragments);
             }
         }
 
