@@ -630,9 +630,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
 
                 // Read the response into a Stream object.
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string responseString = sr.ReadToEnd();
-                sr.Close();
-                response.Close();
+                string responseString;
+                try
+                {
+                    responseString = sr.ReadToEnd();
+                }
+                finally
+                {
+                    sr.Close();
+                    response.Close();
+                }
                 
                 dynamic dyVal = JsonValue.Parse(responseString);
                 string returnCode = string.Empty;
