@@ -84,9 +84,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         HttpWebResponse webResp = (HttpWebResponse)webReq.EndGetResponse(ar);
 
                         StreamReader sr = new StreamReader(webResp.GetResponseStream());
-                        string str = sr.ReadToEnd();
-                        sr.Close();
-                        webResp.Close();
+                        string str;
+                        try
+                        {
+                            str = sr.ReadToEnd();
+                        }
+                        finally
+                        {
+                            sr.Close();
+                            webResp.Close();
+                        }
 
                         dynamic jsonObj = JsonValue.Parse(str);
                         string statelisr = string.Empty;

@@ -430,9 +430,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     HttpWebRequest r = (HttpWebRequest)AcyncResult.AsyncState;
                     HttpWebResponse resp = (HttpWebResponse)r.EndGetResponse(AcyncResult);
                     StreamReader sr = new StreamReader(resp.GetResponseStream());
-                    string resstring = sr.ReadToEnd();
-                    sr.Close();
-                    resp.Close();
+                    string resstring;
+                    try
+                    {
+                        resstring = sr.ReadToEnd();
+                    }
+                    finally
+                    {
+                        sr.Close();
+                        resp.Close();
+                    }
 
                     // Expected shape: {"oob": {"version": "a.b.c.d", "updateurl": ...}}. A missing
                     // key throws and ends up in the catch below.

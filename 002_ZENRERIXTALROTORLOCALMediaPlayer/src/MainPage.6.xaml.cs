@@ -46,9 +46,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 // EndGetResponse has to be called on that same request.
                 var response = (HttpWebResponse)llc.EndGetResponse(AcyncCallback);
                 var streamReader = new StreamReader(response.GetResponseStream());
-                dynamic drmJsonCd = JsonValue.Parse(streamReader.ReadToEnd());
-                streamReader.Close();
-                response.Close();
+                dynamic drmJsonCd;
+                try
+                {
+                    drmJsonCd = JsonValue.Parse(streamReader.ReadToEnd());
+                }
+                finally
+                {
+                    streamReader.Close();
+                    response.Close();
+                }
                 JsonValue drmStreamList = drmJsonCd["body"]["stream"];        //drm_stream_list
                 // The code is kept as a JSON value, so the success test relies on its conversion
                 // to a string.
@@ -273,7 +280,17 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             {
                 HttpWebRequest request = (HttpWebRequest)AcyncCallback.AsyncState;
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(AcyncCallback);
-                JsonValue streamJson = JsonValue.Parse(new StreamReader(response.GetResponseStream()).ReadToEnd());
+                StreamReader reader = new StreamReader(response.GetResponseStream());
+                JsonValue streamJson;
+                try
+                {
+                    streamJson = JsonValue.Parse(reader.ReadToEnd());
+                }
+                finally
+                {
+                    reader.Close();
+                    response.Close();
+                }
                 string resultMessage = streamJson["body"]["result"]["code"].ToString().Replace("\"", "");
 
                 if (resultMessage != "000")

@@ -36,9 +36,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 HttpWebRequest request = (HttpWebRequest)AcyncResult.AsyncState;
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(AcyncResult);
                 StreamReader reader = new StreamReader(response.GetResponseStream());
-                string data = reader.ReadToEnd();
-                reader.Close();
-                response.Close();
+                string data;
+                try
+                {
+                    data = reader.ReadToEnd();
+                }
+                finally
+                {
+                    reader.Close();
+                    response.Close();
+                }
 
                 dynamic list = JsonObject.Parse(data);
 

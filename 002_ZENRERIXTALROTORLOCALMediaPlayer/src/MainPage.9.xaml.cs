@@ -43,9 +43,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     //WebResponse 생성
 				    HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar);
 				    StreamReader reader = new StreamReader(response.GetResponseStream());
-				    string responseString = reader.ReadToEnd();
-				    reader.Close();
-				    response.Close();
+				    string responseString;
+				    try
+				    {
+				        responseString = reader.ReadToEnd();
+				    }
+				    finally
+				    {
+				        reader.Close();
+				        response.Close();
+				    }
 
 				    //JSON형식으로 데이터추출
 				    dynamic list = JsonValue.Parse(responseString);

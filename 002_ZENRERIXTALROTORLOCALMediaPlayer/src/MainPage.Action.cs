@@ -41,9 +41,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar);
                 StreamReader responseReader = new StreamReader(response.GetResponseStream());
-                String responseString = responseReader.ReadToEnd();
-                responseReader.Close();
-                response.Close();
+                String responseString;
+                try
+                {
+                    responseString = responseReader.ReadToEnd();
+                }
+                finally
+                {
+                    responseReader.Close();
+                    response.Close();
+                }
 
                 dynamic objResponse = JsonValue.Parse(responseString);
                 string strResult = string.Empty;

@@ -245,9 +245,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar);
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string result = sr.ReadToEnd();
-                sr.Close();
-                response.Close();
+                string result;
+                try
+                {
+                    result = sr.ReadToEnd();
+                }
+                finally
+                {
+                    sr.Close();
+                    response.Close();
+                }
 
                 dynamic json = JsonValue.Parse(result);
                 string status = string.Empty;

@@ -78,7 +78,17 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
             {
                 HttpWebRequest request = (HttpWebRequest)result.AsyncState;
                 HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(result);
-                JsonValue answer = JsonValue.Parse(new StreamReader(response.GetResponseStream()).ReadToEnd());
+                StreamReader reader = new StreamReader(response.GetResponseStream());
+                JsonValue answer;
+                try
+                {
+                    answer = JsonValue.Parse(reader.ReadToEnd());
+                }
+                finally
+                {
+                    reader.Close();
+                    response.Close();
+                }
                 if (answer["header"]["status"].ToString() == "200")
                 {
                     failure = null;
