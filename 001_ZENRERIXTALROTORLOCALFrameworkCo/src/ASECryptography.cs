@@ -59,7 +59,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility
 
         public static string Decrypt(string encryptedString, string salt)
         {
-            string deryptStr = "";
+            string decryptStr = "";
           
             try
             {
@@ -94,7 +94,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility
                         {
                             // A wrong salt or corrupt data fails the padding; nothing of it is
                             // returned.
-                            return deryptStr;
+                            return decryptStr;
                         }
 
                         byte[] resultBytes = memory.ToArray();
@@ -109,7 +109,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility
 
             }
 
-            return deryptStr;      
+            return decryptStr;      
 
         }
     }

@@ -77,7 +77,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility
         }
 
         /// <summary>
-        /// 사용자 정보 체계 FA CE BOOK
+        /// 사용자 정보 체계 FACEBOOK
         /// </summary>
         public string FACEBOOK_LOGIN_URL
         {

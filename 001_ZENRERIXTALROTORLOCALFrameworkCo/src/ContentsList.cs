@@ -6,7 +6,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility
     public class ContentsList
     {
         public String vod_code { get; set; }
-        public String dult_yn { get; set; }
+        public String adult_yn { get; set; }
         public String name { get; set; }
         public String frequency { get; set; }
         public String REMAINDAY { get; set; }

@@ -149,7 +149,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                                 {
                                     contentType = sVodCode.Substring(0, 1).ToString(),
                                     vod_code = sVodCode,
-                                    dult_yn = sAdultYn,
+                                    adult_yn = sAdultYn,
                                     name = programNm,
                                     frequency = string.IsNullOrEmpty(sFrequency) ? "" : string.Format("{0}화 - {1}", sFrequency, sNameKo),
                                     name_ko = sNameKo,

@@ -182,7 +182,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 								    //CONTENTID 콘텐츠 아이디
 								    vod_code = sVodCode,
 								    //ADULT_YN 성인유무
-								    dult_yn = sAdultYn,
+								    adult_yn = sAdultYn,
 								    //NAME 프로그램명
 								    name = programNm,
 								    //FREQUENCY 회차정보
