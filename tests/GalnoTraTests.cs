@@ -207,9 +207,9 @@ public class GalnoTraTests
         CultureInfo culture = Thread.CurrentThread.CurrentCulture;
         Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
         try {
-            Assert.Equal(2500000UL, Mpd.GetISO08061DurationUs("PT2.5S"));
+            Assert.Equal(2500000UL, Mpd.GetISO8601DurationUs("PT2.5S"));
             // One month counts 30 days; the M after T is minutes.
-            Assert.Equal((32 * 86400UL + 3 * 60 + 2) * 1000000, Mpd.GetISO08061DurationUs("P0Y1M2DT0H3M2S"));
+            Assert.Equal((32 * 86400UL + 3 * 60 + 2) * 1000000, Mpd.GetISO8601DurationUs("P0Y1M2DT0H3M2S"));
         }
         finally {
             Thread.CurrentThread.CurrentCulture = culture;

@@ -258,12 +258,12 @@ namespace GalnoTra
         {
             try
             {
-                byte[] widevineUuid = { 0xD0, 0x8A, 0x4F, 0x18, 0x10, 0xF3, 0x4A, 0x82, 0xB6, 0xC8, 0x32, 0xD8, 0xAB, 0xA1, 0x83, 0xD3 };
-                byte[] omaUuid = { 0x89, 0x74, 0xDB, 0xCE, 0x7B, 0xE7, 0x4C, 0x51, 0x84, 0xF9, 0x71, 0x48, 0xF9, 0x88, 0x25, 0x54 };
+                byte[] psshUuid = { 0xD0, 0x8A, 0x4F, 0x18, 0x10, 0xF3, 0x4A, 0x82, 0xB6, 0xC8, 0x32, 0xD8, 0xAB, 0xA1, 0x83, 0xD3 };
+                byte[] tencUuid = { 0x89, 0x74, 0xDB, 0xCE, 0x7B, 0xE7, 0x4C, 0x51, 0x84, 0xF9, 0x71, 0x48, 0xF9, 0x88, 0x25, 0x54 };
                 extendedType = TalreDex.Read(stream, 16);
                 TalreDex.ReadUInt32(stream); //reserved
 
-                if (extendedType.SequenceEqual(widevineUuid))
+                if (extendedType.SequenceEqual(psshUuid))
                 {
                     box = new PsshBox();
                     box.type = FourCC.pssh;
@@ -271,7 +271,7 @@ namespace GalnoTra
                     box.offset = this.offset;
                     box.ParseProperties(stream);
                 }
-                else if (extendedType.SequenceEqual(omaUuid))
+                else if (extendedType.SequenceEqual(tencUuid))
                 {
                     box = new TencBox();
                     box.type = FourCC.tenc;
@@ -407,14 +407,14 @@ namespace GalnoTra
 
     public class HdlrBox : FullBox
     {
-        public uint handleType;
+        public uint handlerType;
         public String name;
         public override void ParseProperties(Stream stream)
         {
             try
             {
                 TalreDex.ReadUInt32(stream); //pre_defined
-                handleType = TalreDex.ReadUInt32(stream);
+                handlerType = TalreDex.ReadUInt32(stream);
                 TalreDex.Read(stream, 12); //reserved
                 if (offset + size > (ulong)stream.Position)
                 {
@@ -520,7 +520,7 @@ namespace GalnoTra
         }
     }
 
-    public class VisualSampleEnty : SampleEntry
+    public class VisualSampleEntry : SampleEntry
     {
         public ushort width;
         public ushort height;
@@ -610,7 +610,7 @@ namespace GalnoTra
         }
     }
 
-    public class Mp4vBox : VisualSampleEnty
+    public class Mp4vBox : VisualSampleEntry
     {
         public override bool hasChild
         {
@@ -632,7 +632,7 @@ namespace GalnoTra
         }
     }
 
-    public class Avc1Box : VisualSampleEnty
+    public class Avc1Box : VisualSampleEntry
     {
         public override bool hasChild
         {
@@ -654,7 +654,7 @@ namespace GalnoTra
         }
     }
 
-    public class Avc2Box : VisualSampleEnty
+    public class Avc2Box : VisualSampleEntry
     {
         public override bool hasChild
         {
@@ -676,7 +676,7 @@ namespace GalnoTra
         }
     }
 
-    public class Avc3Box : VisualSampleEnty
+    public class Avc3Box : VisualSampleEntry
     {
         public override bool hasChild
         {
@@ -698,7 +698,7 @@ namespace GalnoTra
         }
     }
 
-    public class EncvBox : VisualSampleEnty
+    public class EncvBox : VisualSampleEntry
     {
         public override bool hasChild
         {

@@ -154,8 +154,8 @@ namespace GalnoTra
                         UuidBox uuidBox = (UuidBox)child;
                         // A uuid box counts as a protection header only when its extended type
                         // equals these bytes; other uuid boxes are ignored.
-                        byte[] playreadySystemID = new byte[]{0xD0, 0x8A, 0x4F, 0x18, 0x10, 0xF3, 0x4A, 0x82, 0xB6, 0xC8, 0x32, 0xD8, 0xAB, 0xA1, 0x83, 0xD3};
-                        if (uuidBox.extendedType.SequenceEqual(playreadySystemID)) {                            
+                        byte[] psshUuid = new byte[]{0xD0, 0x8A, 0x4F, 0x18, 0x10, 0xF3, 0x4A, 0x82, 0xB6, 0xC8, 0x32, 0xD8, 0xAB, 0xA1, 0x83, 0xD3};
+                        if (uuidBox.extendedType.SequenceEqual(psshUuid)) {                            
                             psshBox = (PsshBox)uuidBox.box;
                         }
                         
@@ -165,7 +165,7 @@ namespace GalnoTra
                     }
 
                     if (psshBox != null) {
-                        presentation.isEnctyped = true;
+                        presentation.isEncrypted = true;
                         // systemId is held in big-endian order, while Guid(byte[]) reads its first
                         // three fields little-endian, so a copy has them swapped (4, 2, 2 bytes)
                         // and the box keeps its own bytes for a later Apply.
@@ -223,7 +223,7 @@ namespace GalnoTra
                 }
                 else if (child.type == FourCC.hdlr) {
                     HdlrBox hdlrBox = (HdlrBox)child;
-                    stream.type = hdlrBox.handleType;
+                    stream.type = hdlrBox.handlerType;
                     stream.name = hdlrBox.name;
                 }
                 else if (child.type == FourCC.minf) {
@@ -271,13 +271,13 @@ namespace GalnoTra
                     ApplyRepresentation(child, representation);
                 }
                 else if (child.type == FourCC.mp4v || child.type == FourCC.avc1 || child.type == FourCC.avc2 || child.type == FourCC.avc3 || child.type == FourCC.encv) {   
-                    VisualSampleEnty visualSampleEnty = (VisualSampleEnty)child;
+                    VisualSampleEntry visualSampleEntry = (VisualSampleEntry)child;
 
                     VideoInfo videoInfo = new VideoInfo();
                     videoInfo.type = MediaType.Media_Video;
                     videoInfo.fourcc = FourCC.h264;
-                    videoInfo.width = visualSampleEnty.width;
-                    videoInfo.height = visualSampleEnty.height;
+                    videoInfo.width = visualSampleEntry.width;
+                    videoInfo.height = visualSampleEntry.height;
                     representation.mediaInfo = videoInfo;
 
                     ApplyRepresentation(child, representation);
@@ -325,8 +325,8 @@ namespace GalnoTra
                     TencBox tencBox = null;
                     if (child.type == FourCC.uuid) {
                         UuidBox uuidBox = (UuidBox)child;
-                        byte[] playreadySystemID = new byte[]{0x89, 0x74, 0xDB, 0xCE, 0x7B, 0xE7, 0x4C, 0x51, 0x84, 0xF9, 0x71, 0x48, 0xF9, 0x88, 0x25, 0x54};
-                        if (uuidBox.extendedType.SequenceEqual(playreadySystemID)) {
+                        byte[] tencUuid = new byte[]{0x89, 0x74, 0xDB, 0xCE, 0x7B, 0xE7, 0x4C, 0x51, 0x84, 0xF9, 0x71, 0x48, 0xF9, 0x88, 0x25, 0x54};
+                        if (uuidBox.extendedType.SequenceEqual(tencUuid)) {
                             tencBox = (TencBox)uuidBox.box;
                         }
                     }
@@ -372,15 +372,15 @@ namespace GalnoTra
 
         /// <summary>
         /// The type is a big-endian fourcc in an integer, so its bytes are reversed to print it as
-        /// text. flag prints only one level of children, because the inner call passes no flag.
+        /// text. showChildren prints only one level of children, because the inner call passes no showChildren.
         /// </summary>
-        private void showBox(Box box, bool flag = false)
+        private void showBox(Box box, bool showChildren = false)
         {
             byte[] type = BitConverter.GetBytes(box.type);
             Array.Reverse(type);            
             String strtype = Encoding.UTF8.GetString(type, 0, type.Length);
             Console.WriteLine("{0} ({1})", strtype, box.size);
-            if (flag) {
+            if (showChildren) {
                 foreach(Box child in box.children) {
                     showBox(child);
                 }

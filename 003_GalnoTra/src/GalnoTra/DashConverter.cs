@@ -50,26 +50,26 @@ namespace GalnoTra
         /// Splitting on '(', ')' and '=' gives quality 128000, type "Audio" and start 20000000. A
         /// path with no Fragments segment is refused as a bad request.
         /// </summary>
-        public System.IO.Stream GetFragment(string framentUri)
+        public System.IO.Stream GetFragment(string fragmentUri)
         {            
-            if (framentUri == null) {
+            if (fragmentUri == null) {
                 throw new ArgumentException("Fragment uri is null");
             }
             UInt64 quality =0;
             String type = null;
-            UInt64 fragmentNumber = 0;
+            UInt64 fragmentStart = 0;
             try {
                 Char[] separator = { '/' };
-                String[] contents = framentUri.Split(separator);
+                String[] contents = fragmentUri.Split(separator);
                 foreach(String content in contents) {
                     Char[] elements = { '(', ')', '=' };
-                    string[] subContents = (content.Split(elements));
+                    string[] subContents = content.Split(elements);
                     if (subContents[0].Equals("QualityLevels", StringComparison.OrdinalIgnoreCase)) {
                         quality = Convert.ToUInt64(subContents[1]);
                     }
                     else if (subContents[0].Equals("Fragments", StringComparison.OrdinalIgnoreCase)) {
                         type = subContents[1];
-                        fragmentNumber = Convert.ToUInt64(subContents[2]);
+                        fragmentStart = Convert.ToUInt64(subContents[2]);
                     }
                 }
             }
@@ -88,7 +88,7 @@ namespace GalnoTra
                     foreach (Representation r in s.representations) {
                         if (r.bitrate == quality) {
                             foreach (Fragment f in r.fragments) {
-                                if (f.start == fragmentNumber) {
+                                if (f.start == fragmentStart) {
                                     System.IO.Stream ifs = TalreDex.CreateStream(f.uri);
                                     try {
                                         UInt64 offset = 0;

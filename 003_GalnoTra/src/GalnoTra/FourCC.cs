@@ -38,7 +38,7 @@ namespace GalnoTra
         public static uint tfra = Make('t', 'f', 'r', 'a');
         public static uint mfro = Make('m', 'f', 'r', 'o');
         public static uint styp = Make('s', 't', 'y', 'p');
-        //handle type
+        //handler type
         public static uint vide = Make('v', 'i', 'd', 'e');
         public static uint soun = Make('s', 'o', 'u', 'n');
         public static uint hint = Make('h', 'i', 'n', 't');

@@ -24,7 +24,7 @@ namespace GalnoTra
                 new XAttribute("Duration", presentation.duration),
                 new XAttribute("TimeScale", presentation.timescale));
 
-            if (presentation.isEnctyped) {
+            if (presentation.isEncrypted) {
                 media.Add(new XElement("Protection",
                     new XElement("ProtectionHeader",
                         new XAttribute("SystemID", presentation.systemId.ToString("B")),

@@ -52,7 +52,7 @@ namespace GalnoTra{
             baseUrl = uri.Substring(0, uri.Length - file.Length);
         }
 
-    	public static UInt64 GetISO08061DurationUs(string duration)
+    	public static UInt64 GetISO8601DurationUs(string duration)
     	{
             if (duration == null) { return 0; }
     		UInt64 durationUs = 0;
@@ -103,7 +103,7 @@ namespace GalnoTra{
     		return durationUs;
     	}
 
-        public static UInt64 GetISO080601DateTime(string time)
+        public static UInt64 GetISO8601DateTime(string time)
         {
             if( time == null ) { return 0; }
     		UInt64 timeUs = 0;
@@ -178,16 +178,16 @@ namespace GalnoTra{
             profile = GetProfile(reader[a_profiles]);
             id = reader[a_id];
             type = reader[a_type];
-            availabilityStartTime = GetISO080601DateTime(reader[a_availabilityStartTime]);
-            publishTime = GetISO080601DateTime(reader[a_publishTime]);
-            availabilityEndTime = GetISO080601DateTime(reader[a_availabilityEndTime]);
-            mediaPresentationDuration =  GetISO08061DurationUs(reader[a_mediaPresentationDuration]);
-            minimumUpdatePeriod = GetISO08061DurationUs(reader[a_minimumUpdatePeriod]);
-            minBufferTime = GetISO08061DurationUs(reader[a_minBufferTime]);
-            timeShiftBufferDepth = GetISO08061DurationUs(reader[a_timeShiftBufferDepth]);
-            suggestedPresentationDelay = GetISO08061DurationUs(reader[a_suggestedPresentationDelay]);
-            maxSegmentDuration = GetISO08061DurationUs(reader[a_maxSegmentDuration]);
-            maxSubsegmentDuration = GetISO08061DurationUs(reader[a_maxSubsegmentDuration]);
+            availabilityStartTime = GetISO8601DateTime(reader[a_availabilityStartTime]);
+            publishTime = GetISO8601DateTime(reader[a_publishTime]);
+            availabilityEndTime = GetISO8601DateTime(reader[a_availabilityEndTime]);
+            mediaPresentationDuration =  GetISO8601DurationUs(reader[a_mediaPresentationDuration]);
+            minimumUpdatePeriod = GetISO8601DurationUs(reader[a_minimumUpdatePeriod]);
+            minBufferTime = GetISO8601DurationUs(reader[a_minBufferTime]);
+            timeShiftBufferDepth = GetISO8601DurationUs(reader[a_timeShiftBufferDepth]);
+            suggestedPresentationDelay = GetISO8601DurationUs(reader[a_suggestedPresentationDelay]);
+            maxSegmentDuration = GetISO8601DurationUs(reader[a_maxSegmentDuration]);
+            maxSubsegmentDuration = GetISO8601DurationUs(reader[a_maxSubsegmentDuration]);
         }
 
         public void Parse(Stream stream) { ParseInternal(stream); }
@@ -216,7 +216,7 @@ namespace GalnoTra{
             Element_State               estate  = Element_State.Element_Unknown;
             Segment_State               sstate  = Segment_State.Segment_Unknown;
 
-            string base_url = null;
+            string elementName = null;
             while (reader.Read())
             {
                 Console.WriteLine("===== is start element");
@@ -224,7 +224,7 @@ namespace GalnoTra{
                 {
                     case XmlNodeType.Element:
                         Console.WriteLine("===== start : {0}", reader.Name);
-                        base_url = reader.Name;
+                        elementName = reader.Name;
                         switch (reader.Name)
                         {
                             case e_MPD:
@@ -236,7 +236,7 @@ namespace GalnoTra{
                                 period = new Period();
                                 period.Parse(reader);
                                 break;
-                            case AdaptationSet.e_AdaptationsSet:
+                            case AdaptationSet.e_AdaptationSet:
                                 estate = Element_State.Element_Adaptation;
                                 aset = new AdaptationSet();
                                 aset.Parse(reader);
@@ -318,8 +318,8 @@ namespace GalnoTra{
                         break;
                     case XmlNodeType.Text:
                         Console.WriteLine("===== text : {0}", reader.Value);
-                        if (base_url == null) { break; }
-                        switch (base_url)
+                        if (elementName == null) { break; }
+                        switch (elementName)
                         {
                             case BaseURL.e_BaseURL:
                                 burl.baseUrl = reader.Value;
@@ -340,7 +340,7 @@ namespace GalnoTra{
                             case Period.e_Period:
                                 periods.Add(period);
                                 break;
-                            case AdaptationSet.e_AdaptationsSet:
+                            case AdaptationSet.e_AdaptationSet:
                                 period.adaptationSets.Add(aset);
                                 break;
                             case Representation.e_Representation:
@@ -491,7 +491,7 @@ namespace GalnoTra{
 
                         // Without a template, the timescale, duration and initialization are the
                         // SegmentList's, and without either, the SegmentBase's.
-                        SegmentBase segments = (SegmentBase)rpst.segmentTemplate ?? (SegmentBase)rpst.segmentList ?? rpst.segmentBase;
+                        SegmentBase segments = (SegmentBase)rpst.segmentTemplate ?? rpst.segmentList ?? rpst.segmentBase;
                         MultipleSegmentBaseInformation multiple = segments as MultipleSegmentBaseInformation;
                         // A representation in one file names it in its BaseURL; an initialization or
                         // segment given only as a byte range is read from that file.
@@ -587,7 +587,7 @@ namespace GalnoTra{
                        aset.id = Convert.ToString(i);
                     }
 
-                    if (!presentation.isEnctyped)
+                    if (!presentation.isEncrypted)
                     {
                         foreach (var cp in aset.contentProtections)
                         {
@@ -597,7 +597,7 @@ namespace GalnoTra{
                                 string id = cp.schemeIdUri.Substring(uuid.Length);
                                 if (cp.msprPro != null)
                                 {
-                                    presentation.isEnctyped = true;
+                                    presentation.isEncrypted = true;
                                     presentation.systemId = new Guid(id);
                                     presentation.rmheader = Convert.FromBase64String(cp.msprPro.rmheader);
                                 }
@@ -670,7 +670,7 @@ namespace GalnoTra{
             }
 
             var first = adaptationSet.representations[0];
-            SegmentBase segments = (SegmentBase)first.segmentTemplate ?? (SegmentBase)first.segmentList ?? first.segmentBase;
+            SegmentBase segments = (SegmentBase)first.segmentTemplate ?? first.segmentList ?? first.segmentBase;
             MultipleSegmentBaseInformation multiple = segments as MultipleSegmentBaseInformation;
             stream.timescale = segments.timescale;
 
@@ -778,8 +778,8 @@ namespace GalnoTra{
         	public void Parse(XmlReader reader)
         	{
         		id = reader[a_id];
-                start = Mpd.GetISO08061DurationUs(reader[a_start]);
-                duration = Mpd.GetISO08061DurationUs(reader[a_duration]);
+                start = Mpd.GetISO8601DurationUs(reader[a_start]);
+                duration = Mpd.GetISO8601DurationUs(reader[a_duration]);
                 bitstreamSwitching = reader[a_bitstreamSwitching];
         	}
         }
@@ -840,7 +840,7 @@ namespace GalnoTra{
 
         public class AdaptationSet : CommonAttributesElements
         {
-        	public const string         e_AdaptationsSet                = "AdaptationSet";
+        	public const string         e_AdaptationSet                = "AdaptationSet";
             private const string        a_id                            = "id";
         	private const string        a_group                         = "group";
             private const string        a_lang                          = "lang";

@@ -28,13 +28,13 @@ namespace GalnoTra {
                 // The last 16 bytes of the file hold the mfro box, which gives the size of the
                 // mfra box ending the file.
                 parser.Parse(stream, (ulong)(stream.Length - 16L), (ulong)stream.Length, 0); // Parse the size of the mfra box
-                MfroBox tri = (MfroBox)parser.Find(FourCC.mfro);
+                MfroBox mfro = (MfroBox)parser.Find(FourCC.mfro);
                 // A size larger than the file would make the start offset below wrap around as an
                 // unsigned value.
-                if (tri == null || tri.mfra_size > (ulong)stream.Length) {
+                if (mfro == null || mfro.mfra_size > (ulong)stream.Length) {
                     throw new IOException("Invalid mfra box size");
                 }
-                parser.Parse(stream, (ulong)stream.Length - tri.mfra_size, (ulong)stream.Length, 0); // Parse the mfra box to obtain track fragment information
+                parser.Parse(stream, (ulong)stream.Length - mfro.mfra_size, (ulong)stream.Length, 0); // Parse the mfra box to obtain track fragment information
                 parser.Apply(presentation);
                 manifest.Generate(presentation);
             }
@@ -50,15 +50,15 @@ namespace GalnoTra {
             return manifest.manifest.ToString();
         }
 
-        public Stream GetFragment(String framentUri) {
-            if (framentUri == null) {
+        public Stream GetFragment(String fragmentUri) {
+            if (fragmentUri == null) {
                 throw new ArgumentException("Fragment uri is null");
             }
 
             String media = null;
             UInt64 time = 0;
             try {
-                string[] elements = framentUri.Split('/');
+                string[] elements = fragmentUri.Split('/');
                 foreach (string element in elements) {
                     // "Fragments(video=1000)" splits into "Fragments", "video", "1000" and "".
                     String[] param = element.Split('(', ')', '=');
@@ -112,8 +112,7 @@ namespace GalnoTra {
                                     // and cover both boxes.
                                     fileStream.Seek((long)fragment.offset, SeekOrigin.Begin);
                                     byte[] buf = TalreDex.Read(fileStream, size + moofSize);
-                                    Stream memStream = new MemoryStream(buf);
-                                    return memStream;
+                                    return new MemoryStream(buf);
                                 }
                                 catch {
                                     throw;
