@@ -138,12 +138,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         private void CurrentExit(Object sender, EventArgs e)
         {
             // The stored cookie survives exit only when login was confirmed. Otherwise the
-            // "CookieExCookies" entry is dropped from deviceID.
+            // "CookieExCookies" entry is dropped from siteSettings.
             if (!this.LoginChecked)
             {
-                if (deviceID.Contains("CookieExCookies"))
+                if (siteSettings.Contains("CookieExCookies"))
                 {
-                    deviceID.Remove("CookieExCookies");
+                    siteSettings.Remove("CookieExCookies");
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         /// Holds the site's isolated storage settings. It is set only in the elevated branch of the
         /// constructor and is null otherwise.
         /// </summary>
-        private IsolatedStorageSettings deviceID = null;
+        private IsolatedStorageSettings siteSettings = null;
         public ZENRERIX.TALROTOR.LOCAL.Framework.Core.Utility.Config config = null;
         public bool bVolumeFirst = true;
         public bool bStage = true;
@@ -64,7 +64,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         private int SetTag = 0;
         public ObservableCollection<MediaList> mediaPlayListCollection = new ObservableCollection<MediaList>();
         private ObservableCollection<ContentsList> mPurchaseCollection = new ObservableCollection<ContentsList>();
-        private ObservableCollection<PackageListItem> PackagecCllection = new ObservableCollection<PackageListItem>();
+        private ObservableCollection<PackageListItem> PackageCollection = new ObservableCollection<PackageListItem>();
         private int currentPlayIndex = 0;
         private bool _timeRemaining = false;
         /// <summary>
@@ -129,12 +129,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
             // Everything below runs only when the app has elevated permissions. Without them the
             // page keeps only what InitializeComponent built: no handlers, timers, folder scan or
-            // settings, and deviceID and config stay null.
+            // settings, and siteSettings and config stay null.
             if (Application.Current.HasElevatedPermissions)
             {
                 // 최초로 App를 실행하였을 때 설정 정보를 disk에 단독으로 저장하도록 localsettings
                 // 실행중에 UI에서 폴더팝업변경을 하면 값이 바뀜에 따라서 해당 폴더들이 바뀌는 형식으로
-                deviceID = System.IO.IsolatedStorage.IsolatedStorageSettings.SiteSettings;
+                siteSettings = System.IO.IsolatedStorage.IsolatedStorageSettings.SiteSettings;
                 string startOption = GetAppStartOption();
                 // An empty start option means mode 0. Any other text must parse as a short, or
                 // short.Parse throws and the constructor stops here.
@@ -167,7 +167,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 // This local hides the field of the same name. Nothing in this constructor writes
                 // the field, so only the local carries the folder path.
                 string subdirectory = string.Empty;
-                if (deviceID.Contains("myDocument") == false)
+                if (siteSettings.Contains("myDocument") == false)
                 {
                     subdirectory = string.Format("{0}\\{1}\\", Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "talrotor");
                     DirectoryInfo di = new DirectoryInfo(subdirectory);
@@ -176,19 +176,19 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         Directory.CreateDirectory(subdirectory);
                     }
                     // Stored only when the key is missing, because Add throws on a duplicate key.
-                    deviceID.Add("myDocument", subdirectory);
+                    siteSettings.Add("myDocument", subdirectory);
                 }
                 else
                 {
-                    subdirectory = deviceID["myDocument"].ToString();
+                    subdirectory = siteSettings["myDocument"].ToString();
                     // An empty stored path is replaced with the default. The folder is not created
                     // here; the existence check below does that.
                     if (string.IsNullOrEmpty(subdirectory))
                     {
-                        deviceID.Remove("myDocument");
+                        siteSettings.Remove("myDocument");
                         subdirectory = string.Format("{0}\\{1}\\", Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "talrotor");
-                        deviceID.Add("myDocument", subdirectory);
-                        subdirectory = deviceID["myDocument"].ToString();
+                        siteSettings.Add("myDocument", subdirectory);
+                        subdirectory = siteSettings["myDocument"].ToString();
                     }
                 }
 
@@ -206,9 +206,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 {
                     // IsolatedStorageSettings.Add throws if the key already exists, so the old
                     // entry is removed before the default folder path is stored.
-                    deviceID.Remove("myDocument");
+                    siteSettings.Remove("myDocument");
                     subdirectory = string.Format("{0}\\{1}\\", Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "talrotor");
-                    deviceID.Add("myDocument", subdirectory);
+                    siteSettings.Add("myDocument", subdirectory);
                     di1 = new DirectoryInfo(subdirectory);
                     if (di1.Exists == false)
                     {

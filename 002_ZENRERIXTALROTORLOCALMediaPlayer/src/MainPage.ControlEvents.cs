@@ -39,9 +39,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         private void btnLogin_Click(object sender, RoutedEventArgs e)
         {
             // Added only when absent, so an existing "MainLogin" value is kept.
-            if (!deviceID.Contains("MainLogin"))
+            if (!siteSettings.Contains("MainLogin"))
             {
-                deviceID.Add("MainLogin", "0");
+                siteSettings.Add("MainLogin", "0");
             }
             OnLogin();
         }
@@ -75,9 +75,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             // before the window closes.
             if (LoginChecked == false)
             {
-                if (deviceID.Contains("CookieExCookies"))
+                if (siteSettings.Contains("CookieExCookies"))
                 {
-                    deviceID.Remove("CookieExCookies");
+                    siteSettings.Remove("CookieExCookies");
                 }
             }
             Application.Current.MainWindow.Close();
@@ -129,7 +129,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         btnlogOut.Visibility = System.Windows.Visibility.Collapsed;
                         btnlogin.Visibility = System.Windows.Visibility.Visible;
                         mPurchaseCollection = null;
-                        PackagecCllection = null;
+                        PackageCollection = null;
                         LoginCookie = null;
                     }
                 }
@@ -187,32 +187,32 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             btnlogin.Visibility = System.Windows.Visibility.Visible;
             LoginChecked = false;
             mnuLogOut.Text = "로그인";
-            if (deviceID.Contains("CookieExCookies"))
+            if (siteSettings.Contains("CookieExCookies"))
             {
-                deviceID.Remove("CookieExCookies");
+                siteSettings.Remove("CookieExCookies");
             }
             // The credential keys are set to null rather than removed, so they stay present after
             // logout. This happens only when a token entry exists.
-            if (deviceID.Contains("token"))
+            if (siteSettings.Contains("token"))
             {
-                deviceID.Remove("token");
-                deviceID.Add("token", null);
-                deviceID.Remove("UserId");
-                deviceID.Add("UserId", null);
-                deviceID.Remove("UserPassword");
-                deviceID.Add("UserPassword", null);
-                deviceID.Remove("UserType");
-                deviceID.Add("UserType", null);
+                siteSettings.Remove("token");
+                siteSettings.Add("token", null);
+                siteSettings.Remove("UserId");
+                siteSettings.Add("UserId", null);
+                siteSettings.Remove("UserPassword");
+                siteSettings.Add("UserPassword", null);
+                siteSettings.Remove("UserType");
+                siteSettings.Add("UserType", null);
             }
-            if (PackagecCllection != null)
+            if (PackageCollection != null)
             {
-                if (PackagecCllection.Count > 0)
+                if (PackageCollection.Count > 0)
                 {
                     // Removing from the end keeps the remaining indexes valid while the collection
                     // shrinks.
-                    for (int index = PackagecCllection.Count - 1; index >= 0; index--)
+                    for (int index = PackageCollection.Count - 1; index >= 0; index--)
                     {
-                        PackagecCllection.RemoveAt(index);
+                        PackageCollection.RemoveAt(index);
                     }
                 }
             }
@@ -451,8 +451,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             // The viewing logs report the total play time in whole seconds.
             duration = Convert.ToInt32(Math.Round(_duration.TotalSeconds)).ToString();
             lblInfo.Visibility = Visibility.Collapsed;
-            string duraionTime = String.Format("{0:00}:{1:00}:{2:00}", _duration.Hours, _duration.Minutes, _duration.Seconds);
-            tbTotalTime.Text = duraionTime;
+            tbTotalTime.Text = String.Format("{0:00}:{1:00}:{2:00}", _duration.Hours, _duration.Minutes, _duration.Seconds);
 
             // Every open runs this again, so the handler is taken off before it is added.
             SmoothPlayer.DownloadProgressChanged -= new RoutedEventHandler(SmoothPlayer_DownloadProgressChanged);
@@ -764,8 +763,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     }
                     else
                     {
-                        String position1 = Convert.ToInt32(Math.Round(SmoothPlayer.Position.TotalSeconds, 0)).ToString();
-                        SetViewingWatchLog("15", duration, position1);
+                        String position = Convert.ToInt32(Math.Round(SmoothPlayer.Position.TotalSeconds, 0)).ToString();
+                        SetViewingWatchLog("15", duration, position);
                     }
                 }
             }
@@ -790,9 +789,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 keyValuePair.Value.markerGrid.Margin = new Thickness(0, -75, 0, 0);
             }
         }
-        private double CalculateMarkerPosition(TimelineMarker timeLineMarker1, double sliderWidth)
+        private double CalculateMarkerPosition(TimelineMarker timeLineMarker, double sliderWidth)
         {
-            double totalseconds = timeLineMarker1.Time.TotalSeconds;
+            double totalseconds = timeLineMarker.Time.TotalSeconds;
             double totalDuration = _duration.TotalSeconds;
             // The marker's share of the duration maps to slider pixels. For example, a marker at
             // 600 s in a 1200 s video on a 400 px slider gives 200. Ceiling rounds any fraction up

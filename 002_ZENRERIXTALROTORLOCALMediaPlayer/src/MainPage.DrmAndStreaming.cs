@@ -34,17 +34,17 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         /// <summary>
         /// 콜백(각 지점별 결과에 대한 처리)
         /// </summary>
-        /// <param name="AcyncCallback"></param>
-        private void OnDrmPlayerCallBack(IAsyncResult AcyncCallback, string mediaCd, string noCache, string MediaSourceUri, int licServerOrder = 0, object test = null)
+        /// <param name="asyncResult"></param>
+        private void OnDrmPlayerCallBack(IAsyncResult asyncResult, string mediaCd, string noCache, string MediaSourceUri, int licServerOrder = 0, object selectItem = null)
         {
             // Every failure in this callback, including a missing JSON key or a bad cast, lands in
             // the outer catch; only a failed request is shown as a network problem.
             try
             {
-                var llc = (HttpWebRequest)AcyncCallback.AsyncState;
+                var request = (HttpWebRequest)asyncResult.AsyncState;
                 // AsyncState must be the HttpWebRequest that started the call, because
                 // EndGetResponse has to be called on that same request.
-                var response = (HttpWebResponse)llc.EndGetResponse(AcyncCallback);
+                var response = (HttpWebResponse)request.EndGetResponse(asyncResult);
                 var streamReader = new StreamReader(response.GetResponseStream());
                 dynamic drmJsonCd;
                 try
@@ -136,19 +136,15 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                             
                             SetTag = 0;
 
-                            String u = broadURL;
-                            String k = drmKey;
-                            String s = drmServerURL;
-
                             // The license server and challenge data are set before the source, so
                             // the license request made while opening the stream uses them.
-                            SmoothPlayer.LicenseAcquirer.LicenseServerUriOverride = new Uri(s);
-                            SmoothPlayer.LicenseAcquirer.ChallengeCustomData = k;
+                            SmoothPlayer.LicenseAcquirer.LicenseServerUriOverride = new Uri(drmServerURL);
+                            SmoothPlayer.LicenseAcquirer.ChallengeCustomData = drmKey;
                             SmoothPlayer.SmoothStreamingSource = MediaUri;
                             SmoothPlayer.MediaOpened -= SmoothPlayer_MediaOpened;
                             SmoothPlayer.MediaOpened += SmoothPlayer_MediaOpened;
 
-                            SetHighlightLocalFileListBoxItem(Utils.FindVisualAncestorByType(test as FrameworkElement, typeof(ListBoxItem)) as ListBoxItem);
+                            SetHighlightLocalFileListBoxItem(Utils.FindVisualAncestorByType(selectItem as FrameworkElement, typeof(ListBoxItem)) as ListBoxItem);
                            
                         }
                         catch (Exception exception)
@@ -271,15 +267,15 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     req.CookieContainer.Add(new Uri(config.TALROTOR_API_DOMAIN), new Cookie(cookie.Key, cookie.Value) { Path = "/", Expires = DateTime.UtcNow.AddDays(1) });
                 }
             }
-            req.BeginGetResponse(AcyncCallback => OnLivePlayCallBack(AcyncCallback, drmYn), req);
+            req.BeginGetResponse(asyncResult => OnLivePlayCallBack(asyncResult, drmYn), req);
         }
 
-        private void OnLivePlayCallBack(IAsyncResult AcyncCallback, string drmYn)
+        private void OnLivePlayCallBack(IAsyncResult asyncResult, string drmYn)
         {
             try
             {
-                HttpWebRequest request = (HttpWebRequest)AcyncCallback.AsyncState;
-                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(AcyncCallback);
+                HttpWebRequest request = (HttpWebRequest)asyncResult.AsyncState;
+                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asyncResult);
                 StreamReader reader = new StreamReader(response.GetResponseStream());
                 JsonValue streamJson;
                 try

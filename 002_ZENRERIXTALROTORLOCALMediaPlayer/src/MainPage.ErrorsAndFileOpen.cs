@@ -357,9 +357,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         {
             // The CookieExCookies entry is removed only when no token entry is present. Monitor
             // power-down is allowed again on every close.
-            if (!deviceID.Contains("token") && deviceID.Contains("CookieExCookies")) {
+            if (!siteSettings.Contains("token") && siteSettings.Contains("CookieExCookies")) {
                 // DeviceID Reset
-                deviceID.Remove("CookieExCookies");
+                siteSettings.Remove("CookieExCookies");
             }
 
             AllowMonitorPowerdown();
@@ -607,7 +607,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
                 var req = (HttpWebRequest)WebRequest.Create(drmUrl);
                 req.CookieContainer = new CookieContainer();
-                System.Net.CookieCollection _myCookieCollection = new System.Net.CookieCollection();
                 if (cookieInfo != null)
                 {
                     foreach (KeyValuePair<string, string> cookie in cookieInfo)
@@ -622,11 +621,11 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 // media code, the noCache stamp and the file path.
                 if (retryOn)
                 {
-                    req.BeginGetResponse(AcyncCallback => OnDrmPlayerCallBack(AcyncCallback, keyData[0].ToString(), keyInfo["noCache"], pFullName, 1, SelectItem), req);
+                    req.BeginGetResponse(asyncResult => OnDrmPlayerCallBack(asyncResult, keyData[0].ToString(), keyInfo["noCache"], pFullName, 1, SelectItem), req);
                 }
                 else
                 {
-                    req.BeginGetResponse(AcyncCallback => OnDrmPlayerCallBack(AcyncCallback, keyData[0].ToString(), keyInfo["noCache"], pFullName, 0, SelectItem), req);
+                    req.BeginGetResponse(asyncResult => OnDrmPlayerCallBack(asyncResult, keyData[0].ToString(), keyInfo["noCache"], pFullName, 0, SelectItem), req);
                 }
             }
             catch (Exception ex)
@@ -716,10 +715,10 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     // window is sized.
                     OnFullRaitoScreen();
 
-                    Storyboard sbHiddenGlobalToolbar1 = (Storyboard)this.Resources["sbHiddenGlobalToolbar"];
+                    Storyboard sbHiddenGlobalToolbar = (Storyboard)this.Resources["sbHiddenGlobalToolbar"];
         
                     MediaLst.Visibility = Visibility.Collapsed;
-                    sbHiddenGlobalToolbar1.Stop();
+                    sbHiddenGlobalToolbar.Stop();
 
                     OnListOpenClose();
                     MediaLst.Visibility = Visibility.Visible;

@@ -546,9 +546,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             legacy = new GatewayLegacy();
             Dictionary<string, string> dicLoginCookie = legacy.GetCookieInfo();
 
-            // Automatic login runs only when deviceID contains "token". Otherwise the login
+            // Automatic login runs only when siteSettings contains "token". Otherwise the login
             // controls are shown.
-            if (!deviceID.Contains("token"))
+            if (!siteSettings.Contains("token"))
             {
                 this.btnlogOut.Visibility = System.Windows.Visibility.Collapsed;
                 this.btnlogin.Visibility = System.Windows.Visibility.Visible;
@@ -591,7 +591,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             }
 
 
-            PackageListItem obj = (PackageListItem)cboVODitemList.SelectedItem;
+            PackageListItem selectedPackage = (PackageListItem)cboVODitemList.SelectedItem;
 
             if (LiveListBoxZoneStackPanel() != null)
             {
@@ -613,10 +613,10 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
             }
 
-            if (obj != null)
+            if (selectedPackage != null)
             {
                 #region get Play expire date
-                if (obj.CEXPDATE == "")
+                if (selectedPackage.CEXPDATE == "")
                 {
                     lblExpireDt.Text = "";
                 }
@@ -624,14 +624,14 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 {
                     // CEXPDATE needs at least eight characters in yyyyMMdd order: "20301231" shows
                     // as 2030.12.31. A shorter non-empty value throws ArgumentOutOfRangeException.
-                    String sFormat = string.Format("(이용기간 : {0}.{1}.{2} 까지 사용)", obj.CEXPDATE.Substring(0, 4), obj.CEXPDATE.Substring(4, 2), obj.CEXPDATE.Substring(6, 2));
+                    String sFormat = string.Format("(이용기간 : {0}.{1}.{2} 까지 사용)", selectedPackage.CEXPDATE.Substring(0, 4), selectedPackage.CEXPDATE.Substring(4, 2), selectedPackage.CEXPDATE.Substring(6, 2));
                     lblExpireDt.Text = sFormat;
                 }
                 #endregion
 
                 // The single-purchase entry pages through individual purchases, while any other
                 // entry loads its package contents by PACKAGEATTR.
-                if (obj.PRODNAME.Equals("개별구매"))
+                if (selectedPackage.PRODNAME.Equals("개별구매"))
                 {
                     // Paging restarts at the first page whenever the selection changes.
                     purchaseNo = 1;
@@ -640,8 +640,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 else
                 {
                     pageNo = 1;
-                    sPackageCode = obj.PACKAGEATTR;
-                    this.GetPackageInContentList(obj.PACKAGEATTR, pageNo);
+                    sPackageCode = selectedPackage.PACKAGEATTR;
+                    this.GetPackageInContentList(selectedPackage.PACKAGEATTR, pageNo);
                 }
 
             }
@@ -684,7 +684,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     }
                     // The request goes out only when logged in and cookie info exists. Otherwise
                     // nothing is sent and no message is shown.
-                    req.BeginGetResponse(new AsyncCallback(AcyncCallBack => ResponsePurchaseList(AcyncCallBack, purchaseNo, pageSize)), req);
+                    req.BeginGetResponse(new AsyncCallback(asyncResult => ResponsePurchaseList(asyncResult, purchaseNo, pageSize)), req);
                 }
             }
             else

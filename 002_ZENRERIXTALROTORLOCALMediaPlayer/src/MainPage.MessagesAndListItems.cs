@@ -67,49 +67,49 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                 if (e.Message == "uninstall")
                 {
 
-                    if (deviceID.Contains("myDocument") == true)
+                    if (siteSettings.Contains("myDocument") == true)
                     {
-                        deviceID.Remove("myDocument");
+                        siteSettings.Remove("myDocument");
                     }
-                    if (deviceID.Contains("CookieExCookies") == true)
+                    if (siteSettings.Contains("CookieExCookies") == true)
                     {
-                        deviceID.Remove("CookieExCookies");
+                        siteSettings.Remove("CookieExCookies");
                     }
-                    if (deviceID.Contains("UserId") == true)
+                    if (siteSettings.Contains("UserId") == true)
                     {
-                        deviceID.Remove("UserId");
+                        siteSettings.Remove("UserId");
                     }
-                    if (deviceID.Contains("UserPassword") == true)
+                    if (siteSettings.Contains("UserPassword") == true)
                     {
-                        deviceID.Remove("UserPassword");
+                        siteSettings.Remove("UserPassword");
                     }
-                    if (deviceID.Contains("token") == true)
+                    if (siteSettings.Contains("token") == true)
                     {
-                        deviceID.Remove("token");
+                        siteSettings.Remove("token");
                     }
-                    if (deviceID.Contains("UserType") == true)
+                    if (siteSettings.Contains("UserType") == true)
                     {
-                        deviceID.Remove("UserType");
+                        siteSettings.Remove("UserType");
                     }
-                    if (deviceID.Contains("FaceBookOAuth") == true)
+                    if (siteSettings.Contains("FaceBookOAuth") == true)
                     {
-                        deviceID.Remove("FaceBookOAuth");
+                        siteSettings.Remove("FaceBookOAuth");
                     }
-                    if (deviceID.Contains("TwitterOAuth") == true)
+                    if (siteSettings.Contains("TwitterOAuth") == true)
                     {
-                        deviceID.Remove("TwitterOAuth");
+                        siteSettings.Remove("TwitterOAuth");
                     }
-                    if (deviceID.Contains("device") == true)
+                    if (siteSettings.Contains("device") == true)
                     {
-                        deviceID.Remove("device");
+                        siteSettings.Remove("device");
                     }
-                    if (deviceID.Contains("MainLogin") == true)
+                    if (siteSettings.Contains("MainLogin") == true)
                     {
-                        deviceID.Remove("MainLogin");
+                        siteSettings.Remove("MainLogin");
                     }
-                    if (deviceID.Contains("userno") == true)
+                    if (siteSettings.Contains("userno") == true)
                     {
-                        deviceID.Remove("userno");
+                        siteSettings.Remove("userno");
                     }
 
                     Application.Current.MainWindow.Close();

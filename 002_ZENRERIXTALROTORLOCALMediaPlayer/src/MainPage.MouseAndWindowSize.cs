@@ -31,8 +31,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             // Pointer Y is turned into a percentage of the control's height, so the toolbars fade
             // in only near the edges. With a height of 600, Y=570 gives 95 (above 94) and Y=15
             // gives 2.5 (below 3).
-            if ((100d / ((UIElement)sender).RenderSize.Height) * e.GetPosition((UIElement)sender).Y > (double)94 ||
-                (100d / ((UIElement)sender).RenderSize.Height) * e.GetPosition((UIElement)sender).Y < (double)3) {
+            if ((100d / ((UIElement)sender).RenderSize.Height) * e.GetPosition((UIElement)sender).Y > 94 ||
+                (100d / ((UIElement)sender).RenderSize.Height) * e.GetPosition((UIElement)sender).Y < 3) {
                     Storyboard fadeIn = (Storyboard)base.Resources["sbView"];
                     Storyboard fade = (Storyboard)base.Resources["sbViewGlobalToolbar"];
                     fadeIn.Begin();

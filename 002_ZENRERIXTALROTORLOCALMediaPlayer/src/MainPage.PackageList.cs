@@ -18,18 +18,18 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
             // The selector is unbound while the list is rebuilt.
             this.cboVODitemList.ItemsSource = null;
-            if (PackagecCllection == null)
+            if (PackageCollection == null)
             {
                 return;
             }
 
             // Items are removed in place so the same collection instance is kept. The
             // individual-purchase entry is added next so it always sits at index 0.
-            for (int i = this.PackagecCllection.Count - 1; i >= 0; i--)
+            for (int i = this.PackageCollection.Count - 1; i >= 0; i--)
             {
-                this.PackagecCllection.RemoveAt(i);
+                this.PackageCollection.RemoveAt(i);
             }
-            this.PackagecCllection.Add(new PackageListItem() { CEXPDATE = "", PACKAGEATTR = "", PRODNAME = "개별구매" });
+            this.PackageCollection.Add(new PackageListItem() { CEXPDATE = "", PACKAGEATTR = "", PRODNAME = "개별구매" });
 
             var common = legacy.SetCommonParameter();
             var arry = legacy.GetParameterResult(common);
@@ -120,13 +120,13 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                                 string strProdName = data["PRODNAME"].ToString().Replace("\"", "");
 
 
-                                this.PackagecCllection.Add(new PackageListItem() { CEXPDATE = strExpDate, PACKAGEATTR = strAttr, PRODNAME = strProdName });
+                                this.PackageCollection.Add(new PackageListItem() { CEXPDATE = strExpDate, PACKAGEATTR = strAttr, PRODNAME = strProdName });
                             }
-                            if (this.PackagecCllection.Count > 0)
+                            if (this.PackageCollection.Count > 0)
                             {
                                 this.cboVODitemList.Visibility = Visibility.Visible;
                                 this.lblExpireDt.Visibility = Visibility.Visible;
-                                this.cboVODitemList.ItemsSource = this.PackagecCllection;
+                                this.cboVODitemList.ItemsSource = this.PackageCollection;
                                 // This restores the previously chosen index after rebinding.
                                 this.cboVODitemList.SelectedIndex = IntPrevius;
                             }

@@ -239,7 +239,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
         private void SetCurrentTime()
         {
-            var timer = new DispatcherTimer();
             if (!_timeRemaining)
             {
                 tbCurrentTime.Text = string.Format("{0:00}:{1:00}:{2:00}", SmoothPlayer.Position.Hours, SmoothPlayer.Position.Minutes, SmoothPlayer.Position.Seconds);

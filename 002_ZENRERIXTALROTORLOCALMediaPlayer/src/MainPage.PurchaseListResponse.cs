@@ -29,12 +29,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         /// queued to the dispatcher. purchaseNo and pageSize are only used to decide whether a
         /// further page exists.
         /// </summary>
-        private void ResponsePurchaseList(IAsyncResult AcyncResult, int purchaseNo, int pageSize)
+        private void ResponsePurchaseList(IAsyncResult asyncResult, int purchaseNo, int pageSize)
         {
             try
             {
-                HttpWebRequest request = (HttpWebRequest)AcyncResult.AsyncState;
-                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(AcyncResult);
+                HttpWebRequest request = (HttpWebRequest)asyncResult.AsyncState;
+                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asyncResult);
                 StreamReader reader = new StreamReader(response.GetResponseStream());
                 string data;
                 try

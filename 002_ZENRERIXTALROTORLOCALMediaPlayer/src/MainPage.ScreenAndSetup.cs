@@ -322,9 +322,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         {
             // The path in txtFileBlock overrides the stored "myDocument" path. If that folder does
             // not exist, the list falls back to the "talrotor" folder under My Documents.
-            if (deviceID.Contains("myDocument"))
+            if (siteSettings.Contains("myDocument"))
             {
-                string path = deviceID["myDocument"].ToString();
+                string path = siteSettings["myDocument"].ToString();
 
                 if (txtFileBlock.Text != path)
                 {
@@ -423,12 +423,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
            // The request travels as the async state so the callback can end it. Any failure (no
            // network, bad JSON, missing "oob" keys) is swallowed, and the user simply gets no
            // prompt.
-           req.BeginGetResponse(new AsyncCallback((IAsyncResult AcyncResult) =>
+           req.BeginGetResponse(new AsyncCallback((IAsyncResult asyncResult) =>
             {
                 try
                 {
-                    HttpWebRequest r = (HttpWebRequest)AcyncResult.AsyncState;
-                    HttpWebResponse resp = (HttpWebResponse)r.EndGetResponse(AcyncResult);
+                    HttpWebRequest r = (HttpWebRequest)asyncResult.AsyncState;
+                    HttpWebResponse resp = (HttpWebResponse)r.EndGetResponse(asyncResult);
                     StreamReader sr = new StreamReader(resp.GetResponseStream());
                     string resstring;
                     try
@@ -590,14 +590,14 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         {
             // Any stored value is replaced, so "device" holds only the latest device number,
             // stored as a string.
-            if (deviceID.Contains("device"))
+            if (siteSettings.Contains("device"))
             {
-                deviceID.Remove("device");
-                deviceID.Add("device", p.ToString());
+                siteSettings.Remove("device");
+                siteSettings.Add("device", p.ToString());
             }
             else
             {
-                deviceID.Add("device", p.ToString());
+                siteSettings.Add("device", p.ToString());
             }
         }
 

@@ -162,7 +162,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(pUri);
             request.CookieContainer = new CookieContainer();
             // CookieCollection쿠키 컬렉션에서 CookieContainer 컨테이너 
-            System.Net.CookieCollection readCookies = new System.Net.CookieCollection();
             var cookies = legacy.GetCookieInfo();
             if (cookies != null)
                 foreach (var item in cookies)
@@ -200,16 +199,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             pDictionary.Add("deviceName", "");
             pDictionary.Add("cpuLoad", "");
             // A missing user number is sent as "0".
-            if (deviceID.Contains("userno"))
+            if (siteSettings.Contains("userno"))
             {
-                pDictionary.Add("userNo", deviceID["userno"].ToString());
+                pDictionary.Add("userNo", siteSettings["userno"].ToString());
             }
             else pDictionary.Add("userNo", "0");
             // With no stored UserId the userId key is left out of the query entirely, not sent
             // empty.
-            if (deviceID.Contains("UserId"))
+            if (siteSettings.Contains("UserId"))
             {
-                pDictionary.Add("userId", ASECryptography.Decrypt(deviceID["UserId"].ToString(), config.CRYPTOGRAPHY_KEY));
+                pDictionary.Add("userId", ASECryptography.Decrypt(siteSettings["UserId"].ToString(), config.CRYPTOGRAPHY_KEY));
             }
             pDictionary.Add("loginIp", "");
             pDictionary.Add("rssi", "");
@@ -223,7 +222,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(pUri);
             request.CookieContainer = new CookieContainer();
             // CookieCollection쿠키 컬렉션에서 CookieContainer 컨테이너 
-            System.Net.CookieCollection readCookies = new System.Net.CookieCollection();
             var cookies = legacy.GetCookieInfo();
             if (cookies != null)
                 foreach (var item in cookies)
@@ -574,9 +572,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     else
                     {
                         // MainLogin is added only if absent; an existing value is kept.
-                        if (!deviceID.Contains("MainLogin"))
+                        if (!siteSettings.Contains("MainLogin"))
                         {
-                            deviceID.Add("MainLogin", "0");
+                            siteSettings.Add("MainLogin", "0");
                         }
                         OnLogin();
                     }
@@ -607,7 +605,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         #endregion
 
         /// <summary>
-        /// Logs in from the encrypted id, password and type in deviceID. All three keys must exist
+        /// Logs in from the encrypted id, password and type in siteSettings. All three keys must exist
         /// and yield non-empty values; otherwise nothing is sent and no message is shown.
         /// </summary>
         private void OnAutoLogin()
@@ -616,16 +614,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             string talrotorId = string.Empty;
             string talrotorPw = string.Empty;
             string talrotorType = string.Empty;
-            if (deviceID.Contains("UserId") &&
-                deviceID.Contains("UserPassword") &&
-                deviceID.Contains("UserType"))
+            if (siteSettings.Contains("UserId") &&
+                siteSettings.Contains("UserPassword") &&
+                siteSettings.Contains("UserType"))
             {
-                if (deviceID["UserId"] != null)
-                    talrotorId = ASECryptography.Decrypt(deviceID["UserId"].ToString(), config.CRYPTOGRAPHY_KEY);
-                if (deviceID["UserPassword"] != null)
-                    talrotorPw = ASECryptography.Decrypt(deviceID["UserPassword"].ToString(), config.CRYPTOGRAPHY_KEY);
-                if (deviceID["UserType"] != null)
-                    talrotorType = deviceID["UserType"].ToString();
+                if (siteSettings["UserId"] != null)
+                    talrotorId = ASECryptography.Decrypt(siteSettings["UserId"].ToString(), config.CRYPTOGRAPHY_KEY);
+                if (siteSettings["UserPassword"] != null)
+                    talrotorPw = ASECryptography.Decrypt(siteSettings["UserPassword"].ToString(), config.CRYPTOGRAPHY_KEY);
+                if (siteSettings["UserType"] != null)
+                    talrotorType = siteSettings["UserType"].ToString();
             }
 
 
@@ -659,8 +657,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         {
                             HttpWebRequest req = (HttpWebRequest)asynchronousResult.AsyncState;
                             Stream postStream = request.EndGetRequestStream(asynchronousResult);
-                            string postData = sParameter;
-                            byte[] byteArray = UTF8Encoding.UTF8.GetBytes(postData);
+                            byte[] byteArray = UTF8Encoding.UTF8.GetBytes(sParameter);
                             postStream.Write(byteArray, 0, byteArray.Length);
                             postStream.Close();
                             req.BeginGetResponse(new AsyncCallback(OnAsyncLoginCallback), req);
@@ -711,9 +708,9 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     String movFilePath = string.Empty;
                     // A stored myDocument path wins over the default "talrotor" folder under My
                     // Documents.
-                    if (deviceID.Contains("myDocument"))
+                    if (siteSettings.Contains("myDocument"))
                     {
-                        movFilePath = deviceID["myDocument"].ToString();
+                        movFilePath = siteSettings["myDocument"].ToString();
                     }
                     else
                     {

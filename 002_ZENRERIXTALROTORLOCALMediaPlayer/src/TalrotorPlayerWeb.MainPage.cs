@@ -47,7 +47,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(requestUri);
             request.CookieContainer = new CookieContainer();
 
-            CookieCollection oCurCookies = new CookieCollection();
             if (this.LoginChecked == true)
             {
                 Dictionary<string, string> loginInfo = legacy.GetCookieInfo();

@@ -67,7 +67,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
         {
             closeButton = false;
             config = new Config();
-            IsolatedStorageSettings contianer = System.IO.IsolatedStorage.IsolatedStorageSettings.SiteSettings;
 
             TwitterLoginButton.Click += TwitterLoginButton_Click;
             FaceBookLoginButton.Click += FaceBookLoginButton_Click;
@@ -228,26 +227,24 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                                         break;
 
                                 case "04":
-                                        IsolatedStorageSettings deviceID = IsolatedStorageSettings.SiteSettings;
-                                        string testtoken = string.Empty;
+                                        IsolatedStorageSettings siteSettings = IsolatedStorageSettings.SiteSettings;
                                         FaceBookOAuth = "Y";
 
-                                        if (deviceID.Contains("FaceBookOAuth"))
+                                        if (siteSettings.Contains("FaceBookOAuth"))
                                         {
-                                            _talrotorToken = deviceID["FaceBookOAuth"].ToString();
+                                            _talrotorToken = siteSettings["FaceBookOAuth"].ToString();
                                             OnTokenLogin(_talrotorToken);
                                             win.Close();
                                         }
                                         break;
                                          
                                 case "010":
-                                        IsolatedStorageSettings deviceID_1 = IsolatedStorageSettings.SiteSettings;
-                                        string testToken = string.Empty;
+                                        IsolatedStorageSettings oauthSettings = IsolatedStorageSettings.SiteSettings;
                                         FaceBookOAuth = "Y";
 
-                                        if (deviceID_1.Contains("FaceBookOAuth"))
+                                        if (oauthSettings.Contains("FaceBookOAuth"))
                                         {
-                                            _talrotorToken = deviceID_1["FaceBookOAuth"].ToString();
+                                            _talrotorToken = oauthSettings["FaceBookOAuth"].ToString();
                                             OnTokenLogin(_talrotorToken);
                                             win.Close();
                                         }
@@ -342,9 +339,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                     HttpWebRequest tempRequest = (HttpWebRequest)asynchronousResult.AsyncState;
                     Stream postStream = request.EndGetRequestStream(asynchronousResult);
 
-                    string temp = sParameter;
-                    byte[] tempbyte = Encoding.UTF8.GetBytes(temp);
-                    postStream.Write(tempbyte, 0, temp.Length);
+                    byte[] tempbyte = Encoding.UTF8.GetBytes(sParameter);
+                    postStream.Write(tempbyte, 0, sParameter.Length);
                     postStream.Close();
                     tempRequest.BeginGetResponse(new AsyncCallback(OnAsyncLoginCallback), tempRequest);
                 }
@@ -412,13 +408,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                                     break;
 
                                 case "02":
-                                        IsolatedStorageSettings deviceID = IsolatedStorageSettings.SiteSettings;
-                                        string testtoken = string.Empty;
+                                        IsolatedStorageSettings siteSettings = IsolatedStorageSettings.SiteSettings;
                                         TwitterOAuth = "Y";
 
-                                        if (deviceID.Contains("TwitterOAuth"))
+                                        if (siteSettings.Contains("TwitterOAuth"))
                                         {
-                                            _talrotorToken = deviceID["TwitterOAuth"].ToString();
+                                            _talrotorToken = siteSettings["TwitterOAuth"].ToString();
                                             OnTokenLogin(_talrotorToken);
                                             win.Close();
                                         } 
@@ -427,13 +422,13 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                                 case "04":
                                         if (info.IsPrefix(nvc[i], "token", CompareOptions.IgnoreCase))
                                         {
-                                            IsolatedStorageSettings deviceIDNo04 = IsolatedStorageSettings.SiteSettings;
+                                            IsolatedStorageSettings oauthSettings = IsolatedStorageSettings.SiteSettings;
                                             _talrotorToken = nvc[i].Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries)[1].ToString();
                                             TwitterOAuth = "Y";
 
-                                            if (deviceIDNo04.Contains("TwitterOAuth"))
+                                            if (oauthSettings.Contains("TwitterOAuth"))
                                             {
-                                                _talrotorToken = deviceIDNo04["TwitterOAuth"].ToString();
+                                                _talrotorToken = oauthSettings["TwitterOAuth"].ToString();
                                                 OnTokenLogin(_talrotorToken);
                                             }
 
@@ -594,9 +589,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                             HttpWebRequest tempRequest = (HttpWebRequest)asynchronousResult.AsyncState;
                             Stream postStream = request.EndGetRequestStream(asynchronousResult);
 
-                            string temp = sParameter;
-                            byte[] tempbyte = Encoding.UTF8.GetBytes(temp);
-                            postStream.Write(tempbyte, 0, temp.Length);
+                            byte[] tempbyte = Encoding.UTF8.GetBytes(sParameter);
+                            postStream.Write(tempbyte, 0, sParameter.Length);
                             postStream.Close();
 
                             tempRequest.BeginGetResponse(new AsyncCallback(OnAsyncLoginCallback), tempRequest);
@@ -657,12 +651,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
 
                 if (returnCode == "200")
                 {
-                    IsolatedStorageSettings deviceID = IsolatedStorageSettings.SiteSettings;
+                    IsolatedStorageSettings siteSettings = IsolatedStorageSettings.SiteSettings;
 
                     // 이전 토큰이 있으면 제거하고 새로 추가한다.
-                    if (deviceID.Contains("CookieExCookies"))
+                    if (siteSettings.Contains("CookieExCookies"))
                     {
-                        deviceID.Remove("CookieExCookies");
+                        siteSettings.Remove("CookieExCookies");
                     }
 
                     string talrotorToken = JsonValue.Parse(dyVal["body"]["_talrotor_token"].ToString()).ToString();
@@ -682,14 +676,14 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                     sbCookie.Append("login_onetime_www_welberix=Y");
                     sbCookie.Append("|");
                     sbCookie.Append("TSID=2f8df1fb75e251505d39f155c781d08a");
-                    deviceID.Add("CookieExCookies", sbCookie.ToString());
+                    siteSettings.Add("CookieExCookies", sbCookie.ToString());
 
 
                     if (!string.IsNullOrEmpty(_talrotorToken))
                     {
                         Dispatcher.BeginInvoke(() =>
                         {
-                            SetIsolatedStorageContainer(_talrotorToken, deviceID);
+                            SetIsolatedStorageContainer(_talrotorToken, siteSettings);
                             ModalDialogController.Close<LogInPage>(this, new ModalDialogEventArgs(-1));
                         });
                     }
@@ -700,7 +694,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                             Dispatcher.BeginInvoke(() =>
                             {
                                 string sUserType = (bUserType.Equals(true)) ? "20" : "10";
-                                SetIsolatedStorageContainer(token, this.txtUserId.Text.ToString(), this.txtPassword.Password.ToString(), sUserType, deviceID, userno);
+                                SetIsolatedStorageContainer(token, this.txtUserId.Text.ToString(), this.txtPassword.Password.ToString(), sUserType, siteSettings, userno);
                                 ModalDialogController.Close<LogInPage>(this, new ModalDialogEventArgs(-1));
                             });
                         }
@@ -709,14 +703,14 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
                             Dispatcher.BeginInvoke(() =>
                             {
                                 string sUserType = (bUserType.Equals(true)) ? "20" : "10";
-                                SetIsolatedStorageContainer(token, this.txtUserId.Text.ToString(), this.txtPassword.Password.ToString(), sUserType, deviceID, userno);
+                                SetIsolatedStorageContainer(token, this.txtUserId.Text.ToString(), this.txtPassword.Password.ToString(), sUserType, siteSettings, userno);
 
-                                if (deviceID.Contains("token"))
+                                if (siteSettings.Contains("token"))
                                 {
-                                    deviceID.Remove("token");
-                                    deviceID.Remove("UserId");
-                                    deviceID.Remove("UserPassword");
-                                    deviceID.Remove("UserType");
+                                    siteSettings.Remove("token");
+                                    siteSettings.Remove("UserId");
+                                    siteSettings.Remove("UserPassword");
+                                    siteSettings.Remove("UserType");
                                 }
 
                                 ModalDialogController.Close<LogInPage>(this, new ModalDialogEventArgs(-1));
@@ -757,76 +751,76 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer.UI
             Parameters = null;
         }
 
-        private void SetIsolatedStorageContainer(string _talrotorToken, IsolatedStorageSettings deviceID)
+        private void SetIsolatedStorageContainer(string _talrotorToken, IsolatedStorageSettings siteSettings)
         {
             if (!string.IsNullOrEmpty(FaceBookOAuth))
             {
-                if (deviceID.Contains("FaceBookOAuth"))
+                if (siteSettings.Contains("FaceBookOAuth"))
                 {
-                    deviceID.Remove("FaceBookOAuth");
-                    deviceID.Add("FaceBookOAuth", _talrotorToken);
+                    siteSettings.Remove("FaceBookOAuth");
+                    siteSettings.Add("FaceBookOAuth", _talrotorToken);
                 }
                 else
                 {
-                    deviceID.Add("FaceBookOAuth", _talrotorToken);
+                    siteSettings.Add("FaceBookOAuth", _talrotorToken);
                 }
             }
 
             if (!string.IsNullOrEmpty(TwitterOAuth))
             {
-                if (deviceID.Contains("TwitterOAuth"))
+                if (siteSettings.Contains("TwitterOAuth"))
                 {
-                    deviceID.Remove("TwitterOAuth");
-                    deviceID.Add("TwitterOAuth", _talrotorToken);
+                    siteSettings.Remove("TwitterOAuth");
+                    siteSettings.Add("TwitterOAuth", _talrotorToken);
                 }
                 else
                 {
-                    deviceID.Add("TwitterOAuth", _talrotorToken);
+                    siteSettings.Add("TwitterOAuth", _talrotorToken);
                 }
             }
         }
 
-        private void SetIsolatedStorageContainer(string token, string sUserId, string sUserPwd, string sUserType, IsolatedStorageSettings deviceID, string userno)
+        private void SetIsolatedStorageContainer(string token, string sUserId, string sUserPwd, string sUserType, IsolatedStorageSettings siteSettings, string userno)
         {
             // 발급받은 토큰을 격리 저장소에 저장한다.
-            if (!deviceID.Contains("token"))
-                deviceID.Add("token", token);
+            if (!siteSettings.Contains("token"))
+                siteSettings.Add("token", token);
             else
             {
-                deviceID.Remove("token");
-                deviceID.Add("token", token);
+                siteSettings.Remove("token");
+                siteSettings.Add("token", token);
             }
 
-            if (!deviceID.Contains("userno"))
-                deviceID.Add("userno", userno);
+            if (!siteSettings.Contains("userno"))
+                siteSettings.Add("userno", userno);
             else
             {
-                deviceID.Remove("userno");
-                deviceID.Add("userno", userno);
+                siteSettings.Remove("userno");
+                siteSettings.Add("userno", userno);
             }
 
-            if (!deviceID.Contains("UserId"))
-                deviceID.Add("UserId", ASECryptography.Encrypt(sUserId, config.CRYPTOGRAPHY_KEY));
+            if (!siteSettings.Contains("UserId"))
+                siteSettings.Add("UserId", ASECryptography.Encrypt(sUserId, config.CRYPTOGRAPHY_KEY));
             else
             {
-                deviceID.Remove("UserId");
-                deviceID.Add("UserId", ASECryptography.Encrypt(sUserId, config.CRYPTOGRAPHY_KEY));
+                siteSettings.Remove("UserId");
+                siteSettings.Add("UserId", ASECryptography.Encrypt(sUserId, config.CRYPTOGRAPHY_KEY));
             }
 
-            if (!deviceID.Contains("UserPassword"))
-                deviceID.Add("UserPassword", ASECryptography.Encrypt(sUserPwd, config.CRYPTOGRAPHY_KEY));
+            if (!siteSettings.Contains("UserPassword"))
+                siteSettings.Add("UserPassword", ASECryptography.Encrypt(sUserPwd, config.CRYPTOGRAPHY_KEY));
             else
             {
-                deviceID.Remove("UserPassword");
-                deviceID.Add("UserPassword", ASECryptography.Encrypt(sUserPwd, config.CRYPTOGRAPHY_KEY));
+                siteSettings.Remove("UserPassword");
+                siteSettings.Add("UserPassword", ASECryptography.Encrypt(sUserPwd, config.CRYPTOGRAPHY_KEY));
             }
 
-            if (!deviceID.Contains("UserType"))
-                deviceID.Add("UserType", sUserType);
+            if (!siteSettings.Contains("UserType"))
+                siteSettings.Add("UserType", sUserType);
             else
             {
-                deviceID.Remove("UserType");
-                deviceID.Add("UserType", sUserType);
+                siteSettings.Remove("UserType");
+                siteSettings.Add("UserType", sUserType);
             }
         }
 
