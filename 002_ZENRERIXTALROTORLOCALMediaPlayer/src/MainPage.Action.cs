@@ -81,8 +81,8 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
                     // Anything that throws from here on ends in the catch. That shows the network
                     // message even though the response arrived.
-                    string strTimeCookie = JsonValue.Parse(objResponse["body"]["_talrotor_token"].ToString());
-                    string strCookie = JsonValue.Parse(objResponse["body"]["token"].ToString());
+                    string talrotorToken = JsonValue.Parse(objResponse["body"]["_talrotor_token"].ToString());
+                    string token = JsonValue.Parse(objResponse["body"]["token"].ToString());
 
 
                     // The stored value is name=value pairs joined by '|'. The four codes sit
@@ -98,7 +98,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     // The quotes that JSON text keeps around a string value are stripped before
                     // encoding. The Replace uppercases only the escaped '=' so it matches the
                     // hand-written %3D and %3B escapes; other escapes keep UrlEncode's casing.
-                    builder.AppendFormat("_talrotor_token={0}", System.Windows.Browser.HttpUtility.UrlEncode(strTimeCookie.Replace("\"", "")).Replace("%3d", "%3D"));
+                    builder.AppendFormat("_talrotor_token={0}", System.Windows.Browser.HttpUtility.UrlEncode(talrotorToken.Replace("\"", "")).Replace("%3d", "%3D"));
                     builder.Append("|");
                     builder.Append("login_onetime_www_welberix=Y");
                     builder.Append("|");
@@ -181,9 +181,6 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
         /// <param name="e"></param>
         void MainPageKeyUp(KeyEventArgs e)
         {
-            DispatcherTimer myDispatcherTimer = new DispatcherTimer();
-
-
             switch (e.Key)
             {
                 case Key.F2:
@@ -214,15 +211,16 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
                 case Key.Escape:
                     {
-                        string temp = string.Empty;
+                        string previousState = string.Empty;
                         for (int i = _ActionLog.Count - 1; i >= 0; i--)
                         {
                             // Escape looks only at the second-to-last entry of _ActionLog, the
                             // state before the current one, so the loop is just index Count - 2.
-                            // With fewer than two entries temp stays empty and the "" case runs.
+                            // With fewer than two entries previousState stays empty and the ""
+                            // case runs.
                             if (_ActionLog.Count - 2 == i)
                             {
-                                temp = _ActionLog[i];
+                                previousState = _ActionLog[i];
                                 break;
                             }
                         }
@@ -230,7 +228,7 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                         // OnMaximize, OnMinimize and OnNormalmize each append to the log, so
                         // Escape swaps between the last two states. For example, [..., "Normal",
                         // "Maximized"] restores Normal, and the next Escape restores Maximized.
-                        switch (temp)
+                        switch (previousState)
                         {
                             case  "OpenFullScreen" :
                                 OnListOpenClose();

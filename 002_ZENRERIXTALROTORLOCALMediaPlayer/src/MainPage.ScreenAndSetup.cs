@@ -446,11 +446,11 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
                     var json = JsonValue.Parse(resstring);
 
                     // 수동설치버젼 체크
-                    string svservion = json["oob"]["version"];
+                    string serverVersion = json["oob"]["version"];
                     // 수동설치 다운로드 URL
                     updateurl = json["oob"]["updateurl"];
 
-                    ProcessManualSetup(svservion, updateurl);
+                    ProcessManualSetup(serverVersion, updateurl);
                   
                 }
                 catch (Exception ex)
@@ -766,12 +766,12 @@ namespace ZENRERIX.TALROTOR.LOCAL.MediaPlayer
 
                     // The selected index is used directly on mPurchaseCollection, so LiveLstBox
                     // rows must stay in the same order as that collection.
-                    String kind = mPurchaseCollection[iSelectFile].vod_code.ToString();
-                    String drmkind = mPurchaseCollection[iSelectFile].drm_yn.ToString();
+                    String vodCode = mPurchaseCollection[iSelectFile].vod_code.ToString();
+                    String drmYn = mPurchaseCollection[iSelectFile].drm_yn.ToString();
 
                     ShowLog(mPurchaseCollection[iSelectFile].subject.ToString());
                     SetExploreLoad(6, "", mPurchaseCollection[iSelectFile].subject.ToString());
-                    GetLivePlayList(kind, drmkind);
+                    GetLivePlayList(vodCode, drmYn);
                 }
                 catch (Exception ex)
                 {
