@@ -691,10 +691,10 @@ namespace GalnoTra{
             }
         }
 
-        private void ApplyRepresentation(Representation representation, CommonMediaFormat.Representation representation2)
+        private void ApplyRepresentation(Representation representation, CommonMediaFormat.Representation converted)
         {
-            representation2.bitrate = representation.bandwidth;
-            representation2.mediaInfo = representation.presentation.streams[0].representations[0].mediaInfo;
+            converted.bitrate = representation.bandwidth;
+            converted.mediaInfo = representation.presentation.streams[0].representations[0].mediaInfo;
 
             if (representation.segmentList != null)
             {
@@ -710,7 +710,7 @@ namespace GalnoTra{
                     fragment.start = t;
                     t = t + fragment.duration;
 
-                    representation2.fragments.Add(fragment);
+                    converted.fragments.Add(fragment);
                 }
             }
             else if (representation.segmentTemplate != null && representation.segmentTemplate.segmentTimeline != null)
@@ -745,14 +745,14 @@ namespace GalnoTra{
                         fragment.start = t;
                         t = t + du;
 
-                        representation2.fragments.Add(fragment);
+                        converted.fragments.Add(fragment);
                     }
                 }
             }
             else if (representation.segmentTemplate == null)
             {
                 // A SegmentBase representation's segments were read from its file's sidx.
-                representation2.fragments.AddRange(representation.presentation.streams[0].representations[0].fragments);
+                converted.fragments.AddRange(representation.presentation.streams[0].representations[0].fragments);
             }
         }
 
